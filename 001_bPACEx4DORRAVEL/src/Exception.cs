@@ -7,6 +7,12 @@ namespace bPACEx4DORRAVEL
   /// message.
   /// </summary>
   [Serializable]
+  public class PrintException : Exception
+  {
+    public int Max { get; private set; }
+    public PrintException(int max) { Max = max; }
+  }
+  [Serializable]
   public class CopyException : PrintException
   {
     public CopyException(int max) : base(max) { }

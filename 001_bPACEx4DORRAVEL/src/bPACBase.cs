@@ -42,7 +42,7 @@ namespace bPACEx4DORRAVEL
             {
                 cableTypeCached = false;
 
-                document = (bpaccable.Document)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("BFA6A10D-C146-4C0F-A123-BFF09FABBCD2")));
+                document = new bpaccable.Document();
 
                 if (document != null)
                 {
@@ -129,7 +129,7 @@ namespace bPACEx4DORRAVEL
 
             try
             {
-                docOpenLBX = (bpaccable.Document)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("BFA6A10D-C146-4C0F-A123-BFF09FABBCD2")));
+                docOpenLBX = new bpaccable.Document();
 
                 if (docOpenLBX != null)
                 {
@@ -741,7 +741,7 @@ namespace bPACEx4DORRAVEL
 
             try
             {
-                bpaccable.Printer printer = (bpaccable.Printer)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F6E186EF-D433-4F2C-8524-22583A392861")));
+                bpaccable.Printer printer = new bpaccable.Printer();
 
                 if (printer == null)
                 {

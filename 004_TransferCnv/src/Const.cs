@@ -100,4 +100,24 @@ namespace TransferCnv
         /// </summary>
         public static readonly uint[] OID_PRINTER_TR_NUM = { 1, 3, 6, 1, 4, 1, 2435, 3, 3, 9, 1, 6, 4, 0 };
     }
+
+    /// <summary>
+    /// Commands of the converter's QueryInfo: set the label language, or ask whether paths go
+    /// to it as narrow strings (a result above 0).
+    /// </summary>
+    enum QueryInfoKind : uint
+    {
+        Language,
+        WCHARToChar
+    }
+
+    /// <summary>
+    /// Results of the transfer driver calls, after the TR_ERR codes above: a list call without a
+    /// buffer answers TRDataTooSmall with the count it needs.
+    /// </summary>
+    enum TR_ERR_Type : uint
+    {
+        TRSuccess = Const.TR_ERR_SUCCESS,
+        TRDataTooSmall = Const.TR_ERR_CANCEL + 1
+    }
 }
