@@ -78,7 +78,7 @@ namespace JalneLor
                 // Spin controls get the unit even when it is NotConnected.
                 spinInfo.SpinCtrlEx.SetUnitType(eUnitType);
             }
-            if (bPACEx4DORRAVEL.UnitType.NotConnected == eUnitType)
+            if (bPACEx4DORRAVEL.UnitType.InvalidUnitType == eUnitType)
             {
                 bReturnValue = false;
             }

@@ -117,7 +117,7 @@ namespace JalneLor
         {
             get
             {
-                return (DatabaseConnectionMode)Static.RegistryInfo.GetValue<int>("CableLabel", "ConnectionMode", (int)DatabaseConnectionMode.BIND);
+                return (DatabaseConnectionMode)Static.RegistryInfo.GetValue<int>("CableLabel", "ConnectionMode", (int)DatabaseConnectionMode.BindingColumn);
             }
 
             set

@@ -103,7 +103,7 @@ namespace JalneLor
 
         public LBXData(bPACInterface bPAC, double previewScale)
         {
-            string mediaID = bPAC.GetCurrentMediaId();
+            int mediaID = bPAC.GetCurrentMediaId();
             CableTypeEx cabletype = bPAC.GetCableType();
             lbxObjectList = new List<LBXObject>();
 
@@ -111,7 +111,7 @@ namespace JalneLor
 
             // Terminal-type cables show only the first object, and an empty object list yields no
             // entries.
-            if (CableTypeEx.CABLETYP_TERM != cabletype)
+            if (CableTypeEx.CableWrap != cabletype)
             {
                 for (int index = 0; index < list.Count; index++)
                 {
@@ -119,7 +119,7 @@ namespace JalneLor
                     lbxObjectList.Add(lbxData);
                 }
             }
-            else if (CableTypeEx.CABLETYP_TERM == cabletype && list.Count > 0)
+            else if (CableTypeEx.CableWrap == cabletype && list.Count > 0)
             {
                 LBXObject lbxData = new LBXObject(list[0], 0, previewScale);
                 lbxObjectList.Add(lbxData);

@@ -60,11 +60,11 @@ namespace JalneLor
             // Follows the current region's metric setting: metric gives mm, otherwise inch.
             if (RegionInfo.CurrentRegion.IsMetric)
             {
-                return bPACEx4DORRAVEL.UnitType.mm;
+                return bPACEx4DORRAVEL.UnitType.MM;
             }
             else
             {
-                return bPACEx4DORRAVEL.UnitType.inch;
+                return bPACEx4DORRAVEL.UnitType.Inch;
             }
         }
 

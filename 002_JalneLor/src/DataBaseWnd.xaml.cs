@@ -107,7 +107,7 @@ namespace JalneLor
         {
             int textObjectCount = 0;
             // Block cables size the map by block size, other cables by text object count.
-            if (CableTypeEx.Block == Static.bPAC.GetCableType())
+            if (CableTypeEx.PatchPanel == Static.bPAC.GetCableType())
             {
                 textObjectCount = Static.bPAC.GetBlockSize();
             }

@@ -53,10 +53,10 @@ namespace JalneLor
             }
 
             dictFlagLayout = new Dictionary<bPACEx4DORRAVEL.FlagLayout, RadioButton>();
-            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.FlagAHorizontal, i_rbFLAAHorizontal);
-            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.FlagAVertical, i_rbFLAAVertical);
-            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.FlagBHorizontal, i_rbFLABHorizontal);
-            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.FlagBVertical, i_rbFLABVertical);
+            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.AAHorizontal, i_rbFLAAHorizontal);
+            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.AAVertical, i_rbFLAAVertical);
+            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.ABHorizontal, i_rbFLABHorizontal);
+            dictFlagLayout.Add(bPACEx4DORRAVEL.FlagLayout.ABVertical, i_rbFLABVertical);
             i_rbFLAAHorizontal.Checked += new RoutedEventHandler(i_rbFlagLayout_Checked);
             i_rbFLAAVertical.Checked += new RoutedEventHandler(i_rbFlagLayout_Checked);
             i_rbFLABHorizontal.Checked += new RoutedEventHandler(i_rbFlagLayout_Checked);

@@ -56,12 +56,12 @@ namespace JalneLor
                 this.i_scDiameter.Initial(Static.MainWindow, new UpdateBaseValue(this.i_scDiameter_UpdateValue), Double.NaN, Double.NaN, false);
                 // Base unit is 1/1440 inch: 1440 per inch and 1440 / 25.4 = 56.6929 per mm, so 10
                 // mm is about 567 base units.
-                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Mm, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
+                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
                 this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
                 this.m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scDiameter, Static.bPAC.GetWrapDia));
 
                 this.i_scPerimeter.Initial(Static.MainWindow, new UpdateBaseValue(this.i_scPerimeter_UpdateValue), Double.NaN, Double.NaN, false);
-                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Mm, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
+                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
                 this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
                 this.m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scPerimeter, Static.bPAC.GetWrapCir));
             }
@@ -112,26 +112,26 @@ namespace JalneLor
 
             switch (WrapUOM)
             {
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_Diameter:
+                case bPACEx4DORRAVEL.WrapUOM.Diameter:
                     i_scDiameter.Visibility = Visibility.Visible;
                     i_scDiameter.IsEnabled = true;
                     break;
 
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_Circumference:
+                case bPACEx4DORRAVEL.WrapUOM.Perimeter:
                     i_scPerimeter.Visibility = Visibility.Visible;
                     i_scPerimeter.IsEnabled = true;
                     break;
 
                 // These modes show the circumference read-only; its callback only accepts edits in
                 // circumference mode anyway.
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_Meter:
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_Foot:
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_IEC:
+                case bPACEx4DORRAVEL.WrapUOM.CAT5_6:
+                case bPACEx4DORRAVEL.WrapUOM.CAT6A:
+                case bPACEx4DORRAVEL.WrapUOM.COAX:
                     i_scPerimeter.Visibility = Visibility.Visible;
                     i_scPerimeter.IsEnabled = false;
                     break;               
 
-                case bPACEx4DORRAVEL.WrapUOM.WrapUOM_AWG:
+                case bPACEx4DORRAVEL.WrapUOM.AWG:
                     i_cbWrapAWG.Visibility = Visibility.Visible;
                     // Assigning this index can raise the gauge handler, which does not check the
                     // lock and writes the gauge to the engine.
@@ -150,7 +150,7 @@ namespace JalneLor
         {
             // Both spins receive SetBaseValue on every mode or gauge change, so only diameter mode
             // may store edits from this spin.
-            if (Static.bPAC.GetWrapUOM() != bPACEx4DORRAVEL.WrapUOM.WrapUOM_Diameter)
+            if (Static.bPAC.GetWrapUOM() != bPACEx4DORRAVEL.WrapUOM.Diameter)
             {
                 return;
             }
@@ -169,7 +169,7 @@ namespace JalneLor
 
         private void i_scPerimeter_UpdateValue(double lfBaseValue)
         {
-            if (Static.bPAC.GetWrapUOM() != bPACEx4DORRAVEL.WrapUOM.WrapUOM_Circumference)
+            if (Static.bPAC.GetWrapUOM() != bPACEx4DORRAVEL.WrapUOM.Perimeter)
             {
                 return;
             }

@@ -29,10 +29,10 @@ namespace JalneLor
             // Maps each flag layout to its radio button. All four share one Checked handler and
             // one XAML group, so only one is checked at a time.
             dictFlagLayout = new Dictionary<bPACEx4DORRAVEL.FlagLayout, RadioButton>();
-            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.FLA_A_H, i_rbFLAAHorizontal );
-            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.FLA_A_V, i_rbFLAAVertical );
-            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.FLA_B_H, i_rbFLABHorizontal );
-            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.FLA_B_V, i_rbFLABVertical );
+            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.AAHorizontal, i_rbFLAAHorizontal );
+            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.AAVertical, i_rbFLAAVertical );
+            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.ABHorizontal, i_rbFLABHorizontal );
+            dictFlagLayout.Add( bPACEx4DORRAVEL.FlagLayout.ABVertical, i_rbFLABVertical );
             i_rbFLAAHorizontal.Checked += i_rbFlagLayout_Checked;
             i_rbFLAAVertical.Checked += i_rbFlagLayout_Checked;
             i_rbFLABHorizontal.Checked += i_rbFlagLayout_Checked;

@@ -32,7 +32,7 @@ namespace JalneLor
                 // 72 * 0.78740157480315 is 1440 / 25.4, about 56.69, so millimetres and inches (72
                 // * 20 = 1440) share one base unit of 1/1440 inch.
                 this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 72 * 0.78740157480315, 1);
-                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.INCH, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 72 * 20, 0.1);
+                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 72 * 20, 0.1);
                 this.i_scLabelLength.SetAutoValueStringAndNotifyProc(ConfigInfoMgr.UIString.LabelSetting_Auto, i_scLabelLength_UpdateAutoValueStatus);
                 this.i_scLabelLength.AddUIElement4LostFocusBlock(this.i_cbAutoLength);
 

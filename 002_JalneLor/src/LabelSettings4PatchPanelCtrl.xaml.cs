@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CLI;
 using System.Diagnostics.CodeAnalysis;
 using bPACEx4DORRAVEL;
 

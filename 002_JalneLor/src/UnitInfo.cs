@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DataBaseInterface;
-using bPACInterface;                    //单位体系转换
 using bPACEx4DORRAVEL;
 
 namespace JalneLor

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
-using bPAC;
 using bpaccable;
 using bPACEx4DORRAVEL;
 
@@ -31,7 +30,7 @@ namespace JalneLor
             if (m_listSpinCtrlExInfo != null)
             {
                 i_scLabelLength.Initial(Static.MainWindow, i_scLabelLength_UpdateValue, double.NaN, double.NaN, false);
-                i_scLabelLength.AddUnitInfo(UnitType.mm, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, mm.Instance.Millimeters2Dots(20), 1);
+                i_scLabelLength.AddUnitInfo(UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, mm.Instance.Millimeters2Dots(20), 1);
                 i_scLabelLength.AddUnitInfo(UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Inch.Instance.Inches2Dots(20), 0.1);
                 i_scLabelLength.SetAutoValueStringAndNotifyProc(ConfigInfoMgr.UIString.LabelSetting_Auto, i_scLabelLength_UpdateAutoValueStatus);
                 i_scLabelLength.AddUIElement4LostFocusBlock(i_cbAutoLength);

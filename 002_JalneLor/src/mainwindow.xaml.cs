@@ -232,7 +232,7 @@ namespace JalneLor
 
                 #region CableType
                 // The cable type defaults to GeneralPurpose when none is stored.
-                int iCableType = RegistryInfo.GetValue<int>("CableLabeling", "CableType", Convert.ToInt32(CableTypeEx.GeneralPurpose));
+                int iCableType = RegistryInfo.GetValue<int>("CableLabeling", "CableType", Convert.ToInt32(CableTypeEx.General));
                 bPAC.SetCableType((CableTypeEx)iCableType);
                 #endregion
 
@@ -354,14 +354,14 @@ namespace JalneLor
             // Every cable type starts as not loaded. SetLoadCableType reads its registry settings
             // on first selection and then sets it to true.
             LoadCableTypeCompleted = new Dictionary<CableTypeEx, bool>();
-            LoadCableTypeCompleted.Add(CableTypeEx.GeneralPurpose, false);
+            LoadCableTypeCompleted.Add(CableTypeEx.General, false);
             LoadCableTypeCompleted.Add(CableTypeEx.FacePlate, false);
             LoadCableTypeCompleted.Add(CableTypeEx.CableFlag, false);
-            LoadCableTypeCompleted.Add(CableTypeEx.DieCutFlag, false);
+            LoadCableTypeCompleted.Add(CableTypeEx.DiecutFlag, false);
             LoadCableTypeCompleted.Add(CableTypeEx.PatchPanel, false);
             LoadCableTypeCompleted.Add(CableTypeEx.CableWrap, false);
             LoadCableTypeCompleted.Add(CableTypeEx.PunchDownBlock, false);
-            LoadCableTypeCompleted.Add(CableTypeEx.HeatShrink, false);
+            LoadCableTypeCompleted.Add(CableTypeEx.HeatShrinkTube, false);
             LoadCableTypeCompleted.Add(CableTypeEx.PVCTube, false);
 
             // Printers are filled before cable types, and setting each selection raises its
@@ -899,7 +899,7 @@ namespace JalneLor
                                 // These types are scaled to the fixed 120-pixel preview height, so
                                 // a 600 x 240 bitmap becomes 600 * 120 / 240 = 300 wide. The other
                                 // types are shown at their pixel width.
-                                if (cableType == CableTypeEx.GeneralPurpose || cableType == CableTypeEx.HeatShrink || cableType == CableTypeEx.PVCTube)
+                                if (cableType == CableTypeEx.General || cableType == CableTypeEx.HeatShrinkTube || cableType == CableTypeEx.PVCTube)
                                 {   
                                     i_imgPreview.Width = bitMap.PixelWidth * (120.0 / bitMap.PixelHeight);
                                 }
@@ -943,7 +943,7 @@ namespace JalneLor
             int iPreviewLength = bPAC.GetPreviewLength();
             switch (bPAC.GetUnitType())
             {
-                case UnitType.Millimeter:
+                case UnitType.MM:
                     i_imgPreview_Length.Content = CommonFunc.Dpi2MM(iPreviewLength, 1) + " " + ConfigInfoMgr.ConfigInfo.UnitType.MM;
                     break;
                 case UnitType.Inch:
@@ -1021,9 +1021,9 @@ namespace JalneLor
 
                     // Partner flags are drawn only for flag types in the Left or LeftOnTop
                     // layouts.
-                    if (CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DieCutFlag == iCableType4Refresh)
+                    if (CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DiecutFlag == iCableType4Refresh)
                     {
-                        if (bPAC.GetFlagLayout() == FlagLayout.Left || FlagLayout.LeftOnTop == bPAC.GetFlagLayout())
+                        if (bPAC.GetFlagLayout() == FlagLayout.AAHorizontal || FlagLayout.AAVertical == bPAC.GetFlagLayout())
                         {
                             i_gPreview.Children.Add(m_dataLBX[i].PartnerFlag);
                         }
@@ -1062,8 +1062,8 @@ namespace JalneLor
                         }
 
                         // Flags in the Left or LeftOnTop layouts also bind only the first object.
-                        if ((CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DieCutFlag == iCableType4Refresh) &&
-                            (bPAC.GetFlagLayout() == FlagLayout.Left || FlagLayout.LeftOnTop == bPAC.GetFlagLayout()))
+                        if ((CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DiecutFlag == iCableType4Refresh) &&
+                            (bPAC.GetFlagLayout() == FlagLayout.AAHorizontal || FlagLayout.AAVertical == bPAC.GetFlagLayout()))
                             break;
                     }
                 }
@@ -1081,8 +1081,8 @@ namespace JalneLor
                         m_dataLBX[i].DatabaseFlag.SetColumnName(rangeList[i], (i_gPreview.ActualWidth - m_dataLBX[i].Border.Margin.Left - m_dataLBX[i].Border.Width) + iPartOffset);
                         i_gPreview.Children.Add(m_dataLBX[i].DatabaseFlag);
 
-                        if ((CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DieCutFlag == iCableType4Refresh) &&
-                            (bPAC.GetFlagLayout() == FlagLayout.Left || FlagLayout.LeftOnTop == bPAC.GetFlagLayout()))
+                        if ((CableTypeEx.CableFlag == iCableType4Refresh || CableTypeEx.DiecutFlag == iCableType4Refresh) &&
+                            (bPAC.GetFlagLayout() == FlagLayout.AAHorizontal || FlagLayout.AAVertical == bPAC.GetFlagLayout()))
                             break;
                     }
                 }
@@ -1362,14 +1362,14 @@ namespace JalneLor
 
                 // Every type is marked loaded, so switching types after a new file does not apply
                 // saved registry settings on top of the template.
-                LoadCableTypeCompleted[CableTypeEx.GeneralPurpose] = true;
+                LoadCableTypeCompleted[CableTypeEx.General] = true;
                 LoadCableTypeCompleted[CableTypeEx.FacePlate] = true;
                 LoadCableTypeCompleted[CableTypeEx.CableFlag] = true;
-                LoadCableTypeCompleted[CableTypeEx.DieCutFlag] = true;
+                LoadCableTypeCompleted[CableTypeEx.DiecutFlag] = true;
                 LoadCableTypeCompleted[CableTypeEx.PatchPanel] = true;
                 LoadCableTypeCompleted[CableTypeEx.CableWrap] = true;
                 LoadCableTypeCompleted[CableTypeEx.PunchDownBlock] = true;
-                LoadCableTypeCompleted[CableTypeEx.HeatShrink] = true;
+                LoadCableTypeCompleted[CableTypeEx.HeatShrinkTube] = true;
                 LoadCableTypeCompleted[CableTypeEx.PVCTube] = true;
 
                 SetCableType(idxSelectedCableType); //Reload Preview
@@ -1847,7 +1847,7 @@ namespace JalneLor
                 List<string> PTInfo = null;
                 // PTInfo receives the names already on the printer. The worker uses it to rename a
                 // clashing CSV.
-                if (!TransferClass.GetPrinterStatusForApp(portName, printerName, printerId, out PTInfo))
+                if (!TransferClass.GetPrinterStatusForApp(portName, printerName, printerId, ref PTInfo))
                 {
                     Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Transfer_PrinterNotConnected);
                     return;
@@ -2030,7 +2030,7 @@ namespace JalneLor
 
                 // TransferStart and TransferEnd bracket the session, and End runs only when Start
                 // succeeded. The CSV goes first, and a failed CSV transfer skips the LBX transfer.
-                if (TransferCnv.TransferClass.TransferStart(printerName, portName, out isV3, ConfigInfoMgr.ConfigInfo.Language))
+                if (TransferCnv.TransferClass.TransferStart(printerName, portName, ref isV3, ConfigInfoMgr.ConfigInfo.Language))
                 {
                     bRetVal = true;
                     if (isCSV)
@@ -2096,7 +2096,7 @@ namespace JalneLor
                         // Nothing is rebuilt when the open database window matches the current
                         // connection mode. Otherwise it is closed and reopened in that mode with
                         // the same sheet selected.
-                        if (null != Static.DatabaseRange && DatabaseConnectionMode.BindingRange == Static.Database_ConnectionMode)
+                        if (null != Static.DatabaseRange && DatabaseConnectionMode.RangeSelect == Static.Database_ConnectionMode)
                         {
                             return;
                         }
@@ -2394,7 +2394,7 @@ namespace JalneLor
             // A name with an inch mark becomes its millimetre name when the unit is millimetres,
             // and a name containing "mm" becomes its inch name when the unit is inches, so it can
             // match the list.
-            if (strMediaName.IndexOf('"') >= 0 && bPAC.GetUnitType() == UnitType.Millimeter)
+            if (strMediaName.IndexOf('"') >= 0 && bPAC.GetUnitType() == UnitType.MM)
             {
                 strMediaName = bPAC.GetMediaName4MMByInch(strMediaName);
             }
@@ -2674,8 +2674,8 @@ namespace JalneLor
                 // For cable wraps, and for flags in the Left or LeftOnTop layouts, only the first
                 // object can be selected.
                 if (CableTypeEx.CableWrap == objType ||
-                    ((CableTypeEx.CableFlag == objType || CableTypeEx.DieCutFlag == objType) && 
-                    (bPAC.GetFlagLayout() == FlagLayout.Left || FlagLayout.LeftOnTop == bPAC.GetFlagLayout()) ))
+                    ((CableTypeEx.CableFlag == objType || CableTypeEx.DiecutFlag == objType) && 
+                    (bPAC.GetFlagLayout() == FlagLayout.AAHorizontal || FlagLayout.AAVertical == bPAC.GetFlagLayout()) ))
                 {
                     if (i > 0)
                     {
@@ -2768,13 +2768,13 @@ namespace JalneLor
 
             // A stored unit of 1 means inches and any other non-negative value means millimetres.
             // A negative value leaves the library's unit.
-            int iUnitType = RegistryInfo.GetValue<int>("CableLabeling", "Unit", Convert.ToInt32(UnitType.Undefined));
+            int iUnitType = RegistryInfo.GetValue<int>("CableLabeling", "Unit", Convert.ToInt32(UnitType.InvalidUnitType));
             if (iUnitType >= 0)
             {
                 if (1 == iUnitType)
                     bPAC.SetUnitType(UnitType.Inch);
                 else
-                    bPAC.SetUnitType(UnitType.Millimeter);
+                    bPAC.SetUnitType(UnitType.MM);
             }
         }
 
@@ -2800,7 +2800,7 @@ namespace JalneLor
             switch (CableType)
             {
                 #region Cable Type
-                case CableTypeEx.GeneralPurpose:
+                case CableTypeEx.General:
                     iValue = RegistryInfo.GetValue<int>("General", "Orientation", Convert.ToInt32(bPAC.GetOrientation()));
                     if (iValue >= 0)
                     {
@@ -2851,7 +2851,7 @@ namespace JalneLor
                 case CableTypeEx.CableWrap:
                     //set mesarment
                     WrapUOM objUOM = (WrapUOM)RegistryInfo.GetValue<int>("CableWrap", "UnitOfMeasure", Convert.ToInt32(bPAC.GetWrapUOM()));
-                    if (objUOM != WrapUOM.Undefined)
+                    if (objUOM != WrapUOM.InvalidWrapUOM)
                     {
                         bPAC.SetWrapUOM(objUOM);
                     }
@@ -2877,7 +2877,7 @@ namespace JalneLor
                         bPAC.SetFontSize(iValue);
                     }
                     break;
-                case CableTypeEx.HeatShrink:
+                case CableTypeEx.HeatShrinkTube:
                     iValue = RegistryInfo.GetValue<int>("HeatShrink", "FontSize", bPAC.GetFontSize());
                     if (iValue >= 10)
                     {
@@ -2917,7 +2917,7 @@ namespace JalneLor
                         bPAC.SetFontSize(iValue);
                     }
                     break;
-                case CableTypeEx.DieCutFlag:
+                case CableTypeEx.DiecutFlag:
                     iValueFlagLayout = RegistryInfo.GetValue<int>("DiecutFlag", "FlagLayout", Convert.ToInt32(bPAC.GetFlagLayout()));
                     iValueOrientation = RegistryInfo.GetValue<int>("DiecutFlag", "Orientation", Convert.ToInt32(bPAC.GetOrientation()));
                     if (iValueFlagLayout >= 0 && iValueOrientation >= 0)
@@ -3018,7 +3018,7 @@ namespace JalneLor
             switch ((CableTypeEx)i_cbCableType.SelectedIndex)
             {
                 #region Cable Type
-                case CableTypeEx.GeneralPurpose:
+                case CableTypeEx.General:
                     RegistryInfo.SetValue<int>("General", "Orientation", Convert.ToInt32(bPAC.GetOrientation()), false);
                     RegistryInfo.SetValue<int>("General", "FontSize", bPAC.GetFontSize(), false);
                     RegistryInfo.SetValue<int>("General", "Length", bPAC.GetLabelLength(), false);
@@ -3037,7 +3037,7 @@ namespace JalneLor
                     RegistryInfo.SetValue<int>("CableWrap", "AWG", bPAC.GetWrapAWG(), false);
                     RegistryInfo.SetValue<int>("CableWrap", "Repeat", bPAC.GetWrapRepeat() ? 1 : 0, false);
                     break;
-                case CableTypeEx.HeatShrink:
+                case CableTypeEx.HeatShrinkTube:
                     RegistryInfo.SetValue<int>("HeatShrink", "FontSize", bPAC.GetFontSize(), false);
                     RegistryInfo.SetValue<int>("HeatShrink", "Length", bPAC.GetLabelLength(), false);
                     RegistryInfo.SetValue<int>("HeatShrink", "Auto", Convert.ToInt32(bPAC.GetTextAutoLength()), false);
@@ -3052,7 +3052,7 @@ namespace JalneLor
                     RegistryInfo.SetValue<int>("CableFlag", "FlagLayout", iTempValue % 2, false);
                     RegistryInfo.SetValue<int>("CableFlag", "Orientation", iTempValue / 2, false);
                     break;
-                case CableTypeEx.DieCutFlag:
+                case CableTypeEx.DiecutFlag:
                     RegistryInfo.SetValue<int>("DiecutFlag", "FontSize", bPAC.GetFontSize(), false);
                     // This is the same split as for CableFlag, under the DiecutFlag keys.
                     int iTempValue2 = Convert.ToInt32(bPAC.GetFlagLayout());
@@ -3305,6 +3305,33 @@ namespace JalneLor
                 // Only printers printed to in this session are written back.
                 RegistryInfo.SetValue("Printer", p.PrinterName, (int)p.UserSetting.Option, true);
             }
+        }
+
+        /// <summary>
+        /// The printer chosen in i_cbPrinter: the option remembered for it, or else the one its
+        /// driver has selected, with the port, page limit and cut options of the current printer.
+        /// </summary>
+        public PrinterInfo GetCurrentPrinter()
+        {
+            string strPrinterName = i_cbPrinter.SelectedItem.ToString();
+            PrinterInfo rememberedPrinter = Printers.SingleOrDefault(p => p.PrinterName == strPrinterName);
+            PrinterInfo printer;
+            if (null != rememberedPrinter)
+            {
+                printer = (PrinterInfo)rememberedPrinter.Clone();
+            }
+            else
+            {
+                bpaccable.PrintOptionConstants driverOption = bpaccable.PrintOptionConstants.bpoDefault;
+                bPAC.GetSelectedCutOptionFromCurPrinterDriver(ref driverOption);
+                printer = new PrinterInfo(strPrinterName, driverOption);
+            }
+            bpaccable.PrintOptionConstants supportOption = bpaccable.PrintOptionConstants.bpoDefault;
+            bPAC.GetPrinterCutOption(ref supportOption);
+            printer.SupportOption = supportOption;
+            printer.Port = bPAC.GetCurrentPrinterPortName();
+            printer.MaxPage = bPAC.GetPrinterMaxPage();
+            return printer;
         }
 
         private void i_btnPrintOption_Click(object sender, RoutedEventArgs e)

@@ -1,0 +1,339 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace JalneLor
+{
+    /// <summary>
+    /// The label text editor: the text of the selected text object, and the serial numbering of
+    /// parts of it. The text goes to the label through SerialNumberObjectMgr; a numbered part is
+    /// set on a selection of the text, and the serial data window then lists the labels.
+    /// </summary>
+    public partial class SerialNumberCtrl : UserControl
+    {
+        public WndEventProc m_lpfnWndEventProc;
+        public SerialNumberObjectMgr SerialNumberMgr;
+
+        private ToggleButton m_btnSerialNumberSetting;
+        private bool m_bSettingText = false;
+        private bool m_bRepairing = false;
+        private int m_iPreviousSerialNumberData = -1;
+        private int m_iNextSerialNumberData = -1;
+        /// <summary>
+        /// The numbered part being set up: its index, or -1 for a new one on the selection.
+        /// </summary>
+        private int m_iEditedSerialNumberData = -1;
+        private TextPointer m_tpSettingStart;
+        private TextPointer m_tpSettingEnd;
+
+        public SerialNumberCtrl()
+        {
+            InitializeComponent();
+        }
+
+        public void Initial(WndEventProc lpfnWndEventProc, ToggleButton btnSerialNumberSetting)
+        {
+            m_lpfnWndEventProc = lpfnWndEventProc;
+            m_btnSerialNumberSetting = btnSerialNumberSetting;
+            SerialNumberMgr = new SerialNumberObjectMgr(i_rtbSerialNumber, SetText4TextObject, lpfnWndEventProc, RepairSerialNumberEventProc);
+
+            i_gbSerialNumberSetting.Header = ConfigInfoMgr.UIString.SerialNumberSetting_Title;
+            i_lbRange.Content = ConfigInfoMgr.UIString.SerialNumberSetting_Range;
+            i_lbRange.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_RangeIntro;
+            i_lbFrom.Content = ConfigInfoMgr.UIString.SerialNumberSetting_From;
+            i_lbTo.Content = ConfigInfoMgr.UIString.SerialNumberSetting_To;
+            i_lbStep.Content = ConfigInfoMgr.UIString.SerialNumberSetting_Step;
+            i_lbStep.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_StepIntro;
+            i_lbRepeat.Content = ConfigInfoMgr.UIString.SerialNumberSetting_Repeat;
+            i_lbRepeat.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_RepeatIntro;
+            i_lbType.Content = ConfigInfoMgr.UIString.SerialNumberSetting_Type;
+            i_rbH8.Content = ConfigInfoMgr.UIString.SerialNumberSetting_H8;
+            i_rbH8.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_H8Intro;
+            i_rbH10.Content = ConfigInfoMgr.UIString.SerialNumberSetting_H10;
+            i_rbH10.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_H10Intro;
+            i_rbH16.Content = ConfigInfoMgr.UIString.SerialNumberSetting_H16;
+            i_rbH16.ToolTip = ConfigInfoMgr.UIString.SerialNumberSetting_H16Intro;
+            i_btnReset.Content = ConfigInfoMgr.UIString.SerialNumberSetting_Reset;
+            i_btnUpdateSerialNumberDataA.Content = ConfigInfoMgr.UIString.OK;
+        }
+
+        /// <summary>
+        /// Shows a text in the editor without sending it back to the label.
+        /// </summary>
+        private void SetText4TextObject(string strText)
+        {
+            m_bSettingText = true;
+            new TextRange(i_rtbSerialNumber.Document.ContentStart, i_rtbSerialNumber.Document.ContentEnd).Text = strText ?? string.Empty;
+            m_bSettingText = false;
+        }
+
+        /// <summary>
+        /// The manager calls this when its data no longer fit the editor: the selected object
+        /// starts again from the label's text.
+        /// </summary>
+        private void RepairSerialNumberEventProc()
+        {
+            if (m_bRepairing)
+            {
+                return;
+            }
+            m_bRepairing = true;
+            SerialNumberMgr.RepairSerialNumberCtrl();
+            m_bRepairing = false;
+        }
+
+        public void ReloadObjects()
+        {
+            SerialNumberMgr.RefreshTextObject();
+        }
+
+        public void UpdateAttributeData()
+        {
+            SerialNumberMgr.RefreshTextObject();
+            ShowSerialNumberSetting(false);
+        }
+
+        public void ClearAllSerialNumberData()
+        {
+            SerialNumberMgr.ClearAllSerialNumberData();
+            ShowSerialNumberSetting(false);
+        }
+
+        public bool IsSerialNumberDataDestoried()
+        {
+            for (int i = 0; i < SerialNumberMgr.GetSerialNumberDataCountInSelectedObject(); i++)
+            {
+                if (SerialNumberMgr.IsSerialNumberDataDestoried(i))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private void ShowSerialNumberSetting(bool bShow)
+        {
+            i_gbSerialNumberSetting.Visibility = bShow ? Visibility.Visible : Visibility.Collapsed;
+            if (m_btnSerialNumberSetting != null)
+            {
+                m_btnSerialNumberSetting.IsChecked = bShow;
+            }
+        }
+
+        /// <summary>
+        /// The serial number button: opens the settings of the selected text, a numbered part that
+        /// is selected exactly, or closes them.
+        /// </summary>
+        public void i_rbSerialNumberSetting_Click()
+        {
+            if (i_gbSerialNumberSetting.Visibility == Visibility.Visible)
+            {
+                ShowSerialNumberSetting(false);
+                return;
+            }
+            ShowSerialNumberSetting(false);
+
+            TextSelection selection = i_rtbSerialNumber.Selection;
+            if (selection.IsEmpty)
+            {
+                new SerialNumberNoticeDlg(Static.MainWindow).ShowDialog();
+                return;
+            }
+            if (null != Static.DatabaseWnd)
+            {
+                Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_CloseDataBase);
+                return;
+            }
+
+            m_iEditedSerialNumberData = SerialNumberMgr.IsExactlySelected(selection.Start, selection.End);
+            if (m_iEditedSerialNumberData >= 0)
+            {
+                SerialNumberData serialNumberData = SerialNumberMgr.GetSerialNumberDataByIndex(m_iEditedSerialNumberData);
+                i_tbFrom.Text = serialNumberData.StartText;
+                i_tbTo.Text = serialNumberData.EndText;
+                i_tbStep.Text = serialNumberData.StepSize.ToString();
+                i_tbRepeat.Text = serialNumberData.CopyCount.ToString();
+                i_rbH8.IsChecked = Radix.Oct == serialNumberData.Radix;
+                i_rbH10.IsChecked = Radix.Dec == serialNumberData.Radix;
+                i_rbH16.IsChecked = Radix.Hex == serialNumberData.Radix;
+            }
+            else
+            {
+                if (selection.Text.Contains("\n"))
+                {
+                    Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_TextInvalid);
+                    return;
+                }
+                if (SerialNumberMgr.GetSerialNumberDataCountInTextRange(selection.Start, selection.End) > 0)
+                {
+                    Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_SelectionExist);
+                    return;
+                }
+                if (SerialNumberMgr.GetNextSerialNumberColorIndex() < 0)
+                {
+                    Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_FullUsed);
+                    return;
+                }
+                i_tbFrom.Text = selection.Text;
+                i_tbTo.Text = selection.Text;
+                i_tbStep.Text = "1";
+                i_tbRepeat.Text = "1";
+            }
+            m_tpSettingStart = selection.Start;
+            m_tpSettingEnd = selection.End;
+            ShowSerialNumberSetting(true);
+            UpdatePreview();
+        }
+
+        private Radix GetRadix()
+        {
+            if (i_rbH8.IsChecked == true)
+            {
+                return Radix.Oct;
+            }
+            return (i_rbH16.IsChecked == true) ? Radix.Hex : Radix.Dec;
+        }
+
+        /// <summary>
+        /// The characters that count up in each radix, as SerialNumberDataWnd steps them.
+        /// </summary>
+        private static bool IsSerialNumberText(string strText, Radix radix)
+        {
+            switch (radix)
+            {
+                case Radix.Oct:
+                    return strText.All(c => c >= '0' && c <= '7');
+                case Radix.Hex:
+                    return strText.All(c => (c >= '0' && c <= '9') || (c >= 'A' && c <= 'F'));
+                default:
+                    return strText.All(c => char.IsAsciiLetterOrDigit(c));
+            }
+        }
+
+        private void SerialNumberSetting_Changed(object sender, RoutedEventArgs e)
+        {
+            UpdatePreview();
+        }
+
+        private void UpdatePreview()
+        {
+            if (ConfigInfoMgr.UIString == null || i_tbPreview == null)
+            {
+                return;
+            }
+            i_tbPreview.Text = string.Format(ConfigInfoMgr.UIString.SerialNumberSetting_RangePreview, i_tbFrom.Text, i_tbTo.Text) + "\n"
+                + string.Format(ConfigInfoMgr.UIString.SerialNumberSetting_StepPreview, i_tbStep.Text) + "\n"
+                + string.Format(ConfigInfoMgr.UIString.SerialNumberSetting_RepeatPreview, i_tbRepeat.Text);
+        }
+
+        private void i_btnReset_Click(object sender, RoutedEventArgs e)
+        {
+            i_tbFrom.Text = new TextRange(m_tpSettingStart, m_tpSettingEnd).Text;
+            i_tbTo.Text = i_tbFrom.Text;
+            i_tbStep.Text = "1";
+            i_tbRepeat.Text = "1";
+            i_rbH10.IsChecked = true;
+        }
+
+        /// <summary>
+        /// Numbers the selected part from From to To: the part shows From, the manager keeps the
+        /// settings, and the serial data window lists the labels.
+        /// </summary>
+        private void i_btnUpdateSerialNumberDataA_Click(object sender, RoutedEventArgs e)
+        {
+            if (i_gbSerialNumberSetting.Visibility != Visibility.Visible)
+            {
+                return;
+            }
+            Radix radix = GetRadix();
+            int nStepSize, nCopyCount;
+            string strStartText = i_tbFrom.Text, strEndText = i_tbTo.Text;
+            if (strStartText.Length == 0 || strStartText.Length != strEndText.Length
+                || !IsSerialNumberText(strStartText, radix) || !IsSerialNumberText(strEndText, radix)
+                || !int.TryParse(i_tbStep.Text, out nStepSize) || nStepSize < 1
+                || !int.TryParse(i_tbRepeat.Text, out nCopyCount) || nCopyCount < 1)
+            {
+                Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_StartOrEndInvalid);
+                return;
+            }
+
+            TextRange trPart = new TextRange(m_tpSettingStart, m_tpSettingEnd);
+            m_bSettingText = true;
+            trPart.Text = strStartText;
+            m_bSettingText = false;
+            SerialNumberMgr.SetSerialNumberData(m_iEditedSerialNumberData, false, trPart.Start, trPart.End, radix, strStartText, strEndText, nStepSize, nCopyCount);
+            SerialNumberMgr.UpdateSerialNumberDataTextByIndex(-1, -1);
+            SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
+            ShowSerialNumberSetting(false);
+            Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true);
+        }
+
+        private string GetEditorText()
+        {
+            string strText = new TextRange(i_rtbSerialNumber.Document.ContentStart, i_rtbSerialNumber.Document.ContentEnd).Text;
+            if (strText.EndsWith("\r\n"))
+            {
+                strText = strText.Substring(0, strText.Length - 2);
+            }
+            return strText.Replace("\r\n", "\n");
+        }
+
+        private void i_rtbSerialNumber_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (Keyboard.Modifiers == ModifierKeys.Control
+                && (e.Key == Key.B || e.Key == Key.I || e.Key == Key.U || e.Key == Key.Oem4 || e.Key == Key.Oem6))
+            {
+                m_lpfnWndEventProc(WndEvent.SerialNumberRTBKeyEvent4Ctrl, e.Key);
+                e.Handled = true;
+                return;
+            }
+            if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Enter)
+            {
+                e.Handled = IsEditBlocked();
+            }
+        }
+
+        private void i_rtbSerialNumber_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        {
+            e.Handled = IsEditBlocked();
+        }
+
+        /// <summary>
+        /// A numbered part can't be typed over; the boundaries around the edit are kept for the
+        /// manager to move the parts after it.
+        /// </summary>
+        private bool IsEditBlocked()
+        {
+            if (SerialNumberMgr.IsReadOnly4RTB(i_rtbSerialNumber))
+            {
+                return true;
+            }
+            m_iPreviousSerialNumberData = -1;
+            m_iNextSerialNumberData = -1;
+            SerialNumberMgr.IsAtBoundaryOfSerialNumberData(i_rtbSerialNumber.Selection, ref m_iPreviousSerialNumberData, ref m_iNextSerialNumberData);
+            return false;
+        }
+
+        private void i_rtbSerialNumber_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (m_bSettingText || SerialNumberMgr == null)
+            {
+                return;
+            }
+            if (SerialNumberMgr.GetSerialNumberDataCountInSelectedObject() > 0)
+            {
+                SerialNumberMgr.UpdateSerialNumberDataTextByIndex(m_iPreviousSerialNumberData, m_iNextSerialNumberData);
+                SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
+                Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true);
+            }
+            else
+            {
+                SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, true, false);
+            }
+        }
+    }
+}
