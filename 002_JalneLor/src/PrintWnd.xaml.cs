@@ -35,7 +35,7 @@ namespace JalneLor
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Title = ConfigInfoMgr.UIString.PrintWnd_Print;
+            Title = ConfigInfoMgr.UIString.PrintWnd;
             i_gbPrinter.Header = ConfigInfoMgr.UIString.PrintWnd_Printer;
             i_lbPrinterName.Content = ConfigInfoMgr.UIString.PrintWnd_PrinterName;
             i_lbPrinterNameValue.Content = m_printer.PrinterName;
@@ -77,7 +77,9 @@ namespace JalneLor
 
             if (null != Static.DatabaseBind && Static.DatabaseBind.IsHasBinding())
             {
+                // Each record prints the copies the database window gives it.
                 int iRecordCount = Static.DatabaseBind.Sourcedata.Datatable.Rows.Count;
+                i_gbCopyCount.Visibility = Visibility.Collapsed;
                 i_gbRecordRange.Visibility = Visibility.Visible;
                 i_tbRangeFrom.Text = "1";
                 i_tbRangeTo.Text = iRecordCount.ToString();
@@ -110,7 +112,10 @@ namespace JalneLor
                 }
             }
             userSetting.Option = option;
-            userSetting.Copy = (int)i_scCopyCount.GetBaseValue();
+            if (i_gbCopyCount.Visibility == Visibility.Visible)
+            {
+                userSetting.Copy = (int)i_scCopyCount.GetBaseValue();
+            }
 
             if (i_gbRecordRange.Visibility == Visibility.Visible)
             {

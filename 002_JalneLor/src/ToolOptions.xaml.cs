@@ -118,7 +118,7 @@ namespace JalneLor
 
             // Consent is stored under the current user as 1 or 0, then passed to bPAC.
             Static.GoogleAnalytics = (bool)i_GoogleCheckBox.IsChecked;
-            Static.RegistryInfo.SetDataToRegedit(Registry.CurrentUser, "Software\\Fabrikam\\CableLabel\\Settings\\GoogleAnalytics", "Agreed", Static.GoogleAnalytics ? 1 : 0);
+            Static.RegistryInfo.SetDataToRegedit(Registry.CurrentUser, "Software\\Brother Industries, Ltd.\\CableLabel\\Settings\\GoogleAnalytics", "Agreed", Static.GoogleAnalytics ? 1 : 0);
             Static.bPAC.EnableGoogleAnalytics(Static.GoogleAnalytics);
 
             // Setting DialogResult requires the window to have been opened with ShowDialog;

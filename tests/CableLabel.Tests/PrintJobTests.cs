@@ -69,11 +69,11 @@ namespace CableLabel.Tests
             }
         }
 
-        /// <summary>A CSV with a header and six records, loaded as DataBaseWnd loads it.</summary>
+        /// <summary>A CSV with a header and eight records, loaded as DataBaseWnd loads it.</summary>
         private static SourceData Records(Label label)
         {
             string csv = label.Path("data.csv");
-            File.WriteAllLines(csv, new[] { "Name,Port" }.Concat(Enumerable.Range(1, 6).Select(i => "n" + i + ",p" + i)));
+            File.WriteAllLines(csv, new[] { "Name,Port" }.Concat(Enumerable.Range(1, 8).Select(i => "n" + i + ",p" + i)));
             var source = new SourceData(csv, true);
             source.Datatable = source.OpenDataBase(true);
             source.CurColumn = 0;
@@ -101,8 +101,8 @@ namespace CableLabel.Tests
                 source.Datatable.Rows[1]["column_copy"] = 3;
                 source.Datatable.Rows[4]["column_copy"] = 0;
                 var printed = PrintRecords(label, source, new PrintUserSetting { Printwhatdata = PrintWhatData.All });
-                Assert.Equal(new[] { "n2", "n3", "n4", "n6" }, printed.Skip(1).Select(p => p[1]));
-                Assert.Equal(new[] { "1", "3", "1", "1", "1" }, printed.Select(p => p[0]));
+                Assert.Equal(new[] { "n2", "n3", "n4", "n6", "n7", "n8" }, printed.Skip(1).Select(p => p[1]));
+                Assert.Equal(new[] { "1", "3", "1", "1", "1", "1", "1" }, printed.Select(p => p[0]));
             }
         }
 
@@ -130,9 +130,13 @@ namespace CableLabel.Tests
         {
             using (var label = new Label(2))
             {
-                var setting = new PrintUserSetting { Copy = 3, Printwhatdata = PrintWhatData.Range, PrintRangeFrom = 2, PrintRangeTo = 6, PrintRangeEvery = 2 };
-                var printed = PrintRecords(label, Records(label), setting);
+                var source = Records(label);
+                // The database window's copy count, set on every record.
+                foreach (System.Data.DataRow row in source.Datatable.Rows) row["column_copy"] = 3;
+                var setting = new PrintUserSetting { Printwhatdata = PrintWhatData.Range, PrintRangeFrom = 2, PrintRangeTo = 7, PrintRangeEvery = 2 };
+                var printed = PrintRecords(label, source, setting);
                 Assert.Equal(new[] { "n2", "n4", "n6" }, printed.Select(p => p[1]));
+                Assert.All(printed, p => Assert.Equal("3", p[0]));
                 Assert.Equal(new[] { "p2", "p4", "p6" }, printed.Select(p => p[2]));
                 Assert.Equal(0, setting.PrintRangeFrom);
             }
@@ -146,8 +150,8 @@ namespace CableLabel.Tests
                 var source = Records(label);
                 var reversed = Assert.Throws<RangeException>(() => PrintRecords(label, source, new PrintUserSetting { Printwhatdata = PrintWhatData.Range, PrintRangeFrom = 5, PrintRangeTo = 2, PrintRangeEvery = 1 }));
                 Assert.Equal(0, reversed.Max);
-                var outside = Assert.Throws<RangeException>(() => PrintRecords(label, source, new PrintUserSetting { Printwhatdata = PrintWhatData.Range, PrintRangeFrom = 1, PrintRangeTo = 7, PrintRangeEvery = 1 }));
-                Assert.Equal(6, outside.Max);
+                var outside = Assert.Throws<RangeException>(() => PrintRecords(label, source, new PrintUserSetting { Printwhatdata = PrintWhatData.Range, PrintRangeFrom = 1, PrintRangeTo = 9, PrintRangeEvery = 1 }));
+                Assert.Equal(8, outside.Max);
                 source.Datatable.Rows[0]["column_copy"] = 1000;
                 Assert.Throws<PageLimitException>(() => PrintRecords(label, source, new PrintUserSetting { Printwhatdata = PrintWhatData.All }));
                 Assert.Empty(label.Printed());
