@@ -261,11 +261,12 @@ namespace JalneLor
                 return;
             }
 
+            // Writing the first value and colouring the part change the editor: that is not typing.
             TextRange trPart = new TextRange(m_tpSettingStart, m_tpSettingEnd);
             m_bSettingText = true;
             trPart.Text = strStartText;
-            m_bSettingText = false;
             SerialNumberMgr.SetSerialNumberData(m_iEditedSerialNumberData, false, trPart.Start, trPart.End, radix, strStartText, strEndText, nStepSize, nCopyCount);
+            m_bSettingText = false;
             SerialNumberMgr.UpdateSerialNumberDataTextByIndex(-1, -1);
             SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
             ShowSerialNumberSetting(false);
@@ -328,7 +329,7 @@ namespace JalneLor
             {
                 SerialNumberMgr.UpdateSerialNumberDataTextByIndex(m_iPreviousSerialNumberData, m_iNextSerialNumberData);
                 SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
-                Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true);
+                Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true, true);
             }
             else
             {
