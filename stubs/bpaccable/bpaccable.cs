@@ -120,6 +120,7 @@ namespace bpaccable
             if (!File.Exists(file)) return false;
             attributes.Clear();
             objects.items.Clear();
+            Width = MarginLeft = MarginRight = 0;
             foreach (string[] f in File.ReadAllLines(file).Where(l => l.Length > 0 && l[0] != '#').Select(l => l.Split('\t')))
             {
                 switch (f[0])
