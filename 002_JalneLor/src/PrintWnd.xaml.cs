@@ -106,7 +106,7 @@ namespace JalneLor
             PrintOptionConstants option = PrintOptionConstants.bpoDefault;
             foreach (KeyValuePair<PrintOptionConstants, CheckBox> cutOption in m_dictCutOption)
             {
-                if (cutOption.Value.IsVisible && cutOption.Value.IsChecked == true)
+                if (m_printer.SupportOption.HasFlag(cutOption.Key) && cutOption.Value.IsChecked == true)
                 {
                     option |= cutOption.Key;
                 }

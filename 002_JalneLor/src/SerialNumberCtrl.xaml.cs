@@ -273,6 +273,10 @@ namespace JalneLor
             Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true);
         }
 
+        /// <summary>
+        /// The editor's text as the manager keeps a Document: line breaks as "\r\n", without the
+        /// final paragraph break.
+        /// </summary>
         private string GetEditorText()
         {
             string strText = new TextRange(i_rtbSerialNumber.Document.ContentStart, i_rtbSerialNumber.Document.ContentEnd).Text;
@@ -280,7 +284,7 @@ namespace JalneLor
             {
                 strText = strText.Substring(0, strText.Length - 2);
             }
-            return strText.Replace("\r\n", "\n");
+            return strText;
         }
 
         private void i_rtbSerialNumber_PreviewKeyDown(object sender, KeyEventArgs e)
