@@ -395,8 +395,9 @@ namespace bPACEx4DORRAVEL
 
             try
             {
-                // The third argument scales exportHeight by 1440 over the label width, truncated
-                // toward zero. Example: height 100 and width 720 give 100 * 1440 / 720 = 200.
+                // The third argument is the resolution in dots per inch at which the label's width
+                // (in twips, 1440 an inch) is exportHeight pixels, truncated toward zero. Example:
+                // height 100 and width 720 give 100 * 1440 / 720 = 200.
                 ret = document.Export(bpaccable.ExportType.bexBmp, pathExportFile, (int)(exportHeight * 1440 / document.Width));
             }
             catch (Exception ex)

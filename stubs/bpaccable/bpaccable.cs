@@ -152,10 +152,12 @@ namespace bpaccable
             return true;
         }
 
-        public bool Export(ExportType type, string file, int height)
+        // For a bitmap the third argument is the resolution in dots per inch: the label's width and
+        // length (in twips, 1440 an inch) are scaled by it.
+        public bool Export(ExportType type, string file, int dpi)
         {
             if (type != ExportType.bexBmp) return Write(file);
-            int h = Math.Max(1, height), w = Math.Max(1, Length * h / Math.Max(1, Width)), stride = (w * 3 + 3) / 4 * 4;
+            int h = Math.Max(1, Width * dpi / 1440), w = Math.Max(1, Length * dpi / 1440), stride = (w * 3 + 3) / 4 * 4;
             using (var writer = new BinaryWriter(File.Create(file)))
             {
                 writer.Write((ushort)0x4D42); writer.Write(54 + stride * h); writer.Write(0); writer.Write(54);
@@ -221,7 +223,9 @@ namespace bpaccable
         public string GetMediaName()
         {
             object id = GetCableAttribute(CableAttribute.bcaMediaId);
-            var media = id == null ? Printer.LoadedMedia : Printer.Media.FirstOrDefault(m => (int)m.Attribute("Id") == (int)id);
+            // The label's media is known whatever printer is chosen: it is looked up among the media
+            // of all installed printers.
+            var media = id == null ? Printer.LoadedMedia : Printer.Settings.Elements("Printer").Elements("Media").FirstOrDefault(m => (int)m.Attribute("Id") == (int)id);
             return media == null ? null : (string)media.Attribute("MM");
         }
         public int GetMediaId() { return Printer.LoadedMedia == null ? -1 : (int)Printer.LoadedMedia.Attribute("Id"); }

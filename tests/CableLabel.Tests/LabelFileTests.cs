@@ -70,6 +70,10 @@ namespace CableLabel.Tests
                 Assert.False(label.Bpac.SetCurrentMediaName("99mm"));
                 Assert.True(label.Bpac.CheckCableType(CableTypeEx.HeatShrinkTube));
                 Assert.False(label.Bpac.CheckCableType(CableTypeEx.General));
+                // A printer without that media still reports the label's own, so CheckMedia can replace it.
+                Assert.True(label.Bpac.SetPrinter("Label Printer P2"));
+                Assert.Equal("HS 11.2mm", label.Bpac.GetCurrentMediaName());
+                Assert.DoesNotContain("HS 11.2mm", label.Bpac.GetSupportedMediaNames());
             }
         }
     }

@@ -51,12 +51,50 @@ namespace CableLabel.Tests
             }
 
             // The template that the start opens is a valid label with the objects a die-cut flag needs.
-            var bpac = new bPACInterface();
-            Assert.True(bpac.Initial());
-            Assert.True(bpac.Open(Path.Combine(Program, "Template", Path.GetFileName(info.TemplateFile.Replace('\\', '/'))), true));
+            var bpac = OpenTemplate();
             Assert.True(bpac.SetCableType(CableTypeEx.DiecutFlag));
             Assert.True(bpac.SetFlagLayout((int)FlagLayout.ABHorizontal));
             Assert.Equal(2, bpac.GetObjectList().Count);
+        }
+
+        private static bPACInterface OpenTemplate()
+        {
+            var bpac = new bPACInterface();
+            Assert.True(bpac.Initial());
+            Assert.True(bpac.Open(Path.Combine(Program, "Template", Path.GetFileName(ConfigInfoMgr.ConfigInfo.TemplateFile.Replace('\\', '/'))), true));
+            return bpac;
+        }
+
+        [Fact]
+        public void TemplateGivesEachSettingsControlAValueItsListsAndLimitsAccept()
+        {
+            Assert.True(ConfigInfoMgr.Initial());
+            var info = ConfigInfoMgr.ConfigInfo;
+            var bpac = OpenTemplate();
+            Assert.True(bpac.SetCableType(CableTypeEx.PunchDownBlock));
+            // LabelSettings4PunchDownBlockCtrl shows block type 0 at index 0 and type n at n - 1.
+            int blockType = bpac.GetBlockType();
+            Assert.InRange(blockType == 0 ? 0 : blockType - 1, 0, info.Modulartype.Count - 1);
+            Assert.InRange(bpac.GetSequenceType(), 0, info.Ordertype.Count - 1);
+            Assert.InRange(bpac.GetStartValue(), 1, 99999);
+            Assert.InRange((int)bpac.GetWrapUOM(), 0, info.MeasureUnit.Count - 1);
+            Assert.InRange(bpac.GetWrapAWG(), 0, info.AWGData.Count - 1);
+            Assert.InRange(bpac.GetSeparator(), 0, info.Delimiter.Count - 1);
+            Assert.Contains(bpac.GetFontSize() / 10, info.FontSize);
+            Assert.Equal(TextOrientation.Horizontal, bpac.GetOrientation());
+            Assert.False(string.IsNullOrEmpty(bpac.GetFontFamily()));
+            Assert.All(new[] { bpac.GetWrapDia(), bpac.GetWrapCir(), bpac.GetFlagDia(), bpac.GetFlagLength(), bpac.GetBlockLength(), bpac.GetModuleLength() }, v => Assert.True(v > 0));
+
+            // The preview band is 120 pixels high; the bitmap keeps the label's proportions.
+            string bmp = Path.Combine(Directory.CreateTempSubdirectory("preview").FullName, "preview.bmp");
+            Assert.True(bpac.ExportDocument2Bmp(bmp, 120));
+            using (var reader = new BinaryReader(File.OpenRead(bmp)))
+            {
+                reader.BaseStream.Position = 18;
+                int width = reader.ReadInt32(), height = reader.ReadInt32();
+                Assert.InRange(height, 118, 120);
+                Assert.InRange(width, bpac.GetPreviewLength() * 118 / bpac.GetLabelWidth(), bpac.GetPreviewLength() * 120 / bpac.GetLabelWidth());
+            }
         }
 
         [Fact]
