@@ -236,12 +236,12 @@ namespace JalneLor
 						{
 							LoadingDatabaseData(true);
 							AllSelectCheckBox.IsChecked = false;
-							// Only the first three grid columns are kept. The rest belong to the
-							// previous sheet and are removed before the new sheet's columns are
-							// added.
-							while (dataArea.Columns.Count > 3)
+							// Only the two fixed grid columns (mark, copies) are kept. The rest
+							// belong to the previous sheet and are removed before the new sheet's
+							// columns are added.
+							while (dataArea.Columns.Count > 2)
 							{
-								dataArea.Columns.RemoveAt(3);
+								dataArea.Columns.RemoveAt(2);
 							}
 							UpdateDGColumnNames();
 						}

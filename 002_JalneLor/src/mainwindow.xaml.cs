@@ -2126,6 +2126,8 @@ namespace JalneLor
                             Static.DatabaseWnd.AdjustWnd();
                             Static.DatabaseWnd.Show();
                             Static.DatabaseWnd.Activate();
+                            // Closing the old window unchecked the database button.
+                            i_ctrlTextSetting.i_btnDataBaseSetting.IsChecked = true;
                         }
                         catch (ArgumentException aex)
                         {
