@@ -12,6 +12,10 @@ namespace JalneLor
     {
         protected override void OnStartup(StartupEventArgs e)
         {
+            // Code page 0 (the system ANSI code page) that CSV files and the printer's file names
+            // are read and written in.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
             // Init either returns true or ends the process, so base startup runs only after config
             // and fonts pass.
             if (!Init())

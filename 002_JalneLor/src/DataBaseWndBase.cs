@@ -228,8 +228,8 @@ namespace JalneLor
             // 8189 characters.
             var maxLength = 8191 - Environment.NewLine.Length;
             // The writer is not disposed, so the MemoryStream stays open for the caller.
-            // Encoding.Default is the system ANSI code page.
-            var stream = new StreamWriter(new MemoryStream(), Encoding.Default);
+            // Code page 0 is the system ANSI code page (App registers the code page provider).
+            var stream = new StreamWriter(new MemoryStream(), Encoding.GetEncoding(0));
             var head = "\"" + string.Join("\",\"", Sourcedata.ColumnList) + "\"";
             if (head.Length > maxLength)
             {

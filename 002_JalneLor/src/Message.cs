@@ -22,14 +22,23 @@ namespace JalneLor
             Show(msg, ConfigInfoMgr.UIString.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
+        /// <summary>
+        /// A question closed by its title-bar X or Alt+F4 (no button chosen) is a cancel, as Esc is.
+        /// </summary>
+        private static MessageBoxResult Question(string msg, MessageBoxButton button)
+        {
+            MessageBoxResult result = Show(msg, ConfigInfoMgr.QuestionMsg.Title, button, MessageBoxImage.Question);
+            return result == MessageBoxResult.None ? MessageBoxResult.Cancel : result;
+        }
+
         public static MessageBoxResult QuestionMsg(string msg)
         {
-            return Show(msg, ConfigInfoMgr.QuestionMsg.Title, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+            return Question(msg, MessageBoxButton.YesNoCancel);
         }
 
         public static MessageBoxResult QuestionMsg2(string msg)
         {
-            return Show(msg, ConfigInfoMgr.QuestionMsg.Title, MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            return Question(msg, MessageBoxButton.OKCancel);
         }
 
         public static void NoticeMsg(string msg)

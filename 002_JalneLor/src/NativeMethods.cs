@@ -23,7 +23,7 @@ namespace JalneLor
         [DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
         public static extern int EnumFontFamiliesEx(IntPtr hdc, [In] LogFont lpLogfont, EnumFontExDelegate lpEnumFontFamExProc, IntPtr lParam, uint dwFlags);
 
-        [DllImport("TRDRV.dll", EntryPoint = "TRCheckSupportPrinter", CharSet = CharSet.Unicode)]
-        public static extern uint TRDRV_TRCheckSupportPrinter(string printerName);
+        [DllImport("TRDRV.dll", EntryPoint = "TRCheckSupportPrinter", BestFitMapping = false, ThrowOnUnmappableChar = true)]
+        public static extern uint TRDRV_TRCheckSupportPrinter([MarshalAs(UnmanagedType.LPStr)] string printerName);
     }
 }

@@ -1899,7 +1899,7 @@ namespace JalneLor
         /// <returns></returns>
         private static int GetAnsiLength(string str)
         {
-            var defaultBytes = Encoding.Default.GetBytes(str);
+            var defaultBytes = Encoding.GetEncoding(0).GetBytes(str);
             return defaultBytes.Length;
         }
 
@@ -1909,15 +1909,15 @@ namespace JalneLor
         /// <param name="str"></param>
         private static string TakeByAnsiLength(string str, int length)
         {
-            byte[] defaultBytes = Encoding.Default.GetBytes(str);
+            byte[] defaultBytes = Encoding.GetEncoding(0).GetBytes(str);
             if (defaultBytes.Length < length)
             {
                 return str;
             }
             else
             {
-                string s2 = Encoding.Default.GetString(defaultBytes, 0, length);
-                // Encoding.Default turns a double-byte character that is cut in half into '?', so
+                string s2 = Encoding.GetEncoding(0).GetString(defaultBytes, 0, length);
+                // The ANSI code page turns a double-byte character that is cut in half into '?', so
                 // a trailing '?' is removed.
                 if (s2.Last<char>() == '?')//会是一个半个汉字
                 {

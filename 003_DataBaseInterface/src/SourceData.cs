@@ -213,7 +213,7 @@ namespace DataBaseInterface
 
             DataTable dt = new DataTable();
             
-            using (StreamReader sr = new StreamReader(new FileStream(pathCsv, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
+            using (StreamReader sr = new StreamReader(new FileStream(pathCsv, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.GetEncoding(0)))
             {
                 Func<char, Func<char, bool>> checkChar = (check) => (ch) => ch == check;
                 string line;

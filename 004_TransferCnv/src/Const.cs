@@ -103,7 +103,7 @@ namespace TransferCnv
 
     /// <summary>
     /// Commands of the converter's QueryInfo: set the label language, or ask whether paths go
-    /// to it as narrow strings (a result above 0).
+    /// to it as wide strings (a result above 0 selects its W entry points).
     /// </summary>
     enum QueryInfoKind : uint
     {

@@ -468,7 +468,7 @@ namespace TransferCnv
                                     dataKind == Const.nKindFont || dataKind == Const.nKindUPreset || 
                                     dataKind == Const.nKindSystem)
                                     continue;
-                                string strFileName = System.Text.Encoding.Default.GetString(fileHeader.Name);
+                                string strFileName = System.Text.Encoding.GetEncoding(0).GetString(fileHeader.Name);
                                 // Names are fixed-size byte fields padded with NULs, so the text
                                 // is cut at the first NUL.
                                 if (strFileName.IndexOf((char)0) != -1)
@@ -503,7 +503,7 @@ namespace TransferCnv
                                     dataKind == Const.nKindFont || dataKind == Const.nKindUPreset ||
                                     dataKind == Const.nKindSystem)
                                     continue;
-                                string strFileName = System.Text.Encoding.Default.GetString(fileHeader.Name);
+                                string strFileName = System.Text.Encoding.GetEncoding(0).GetString(fileHeader.Name);
                                 if (strFileName.IndexOf((char)0) != -1)
                                 {
                                     strFileName = strFileName.Substring(0, strFileName.IndexOf((char)0));
@@ -722,7 +722,7 @@ namespace TransferCnv
                 for (int i = 0; i < 16; ++i)
                     btHeader[32 + i] = 0;
                 //set file name
-                byte[] btFileName = System.Text.Encoding.Default.GetBytes(fileName);
+                byte[] btFileName = System.Text.Encoding.GetEncoding(0).GetBytes(fileName);
                 // The name is the source file name without its extension, encoded with the system
                 // ANSI code page. It is cut to 16 bytes, which can split a multibyte character.
                 for (int i = 0; i < 16 && i < btFileName.Length; ++i)
