@@ -27,6 +27,10 @@ namespace JalneLor
         /// The numbered part being set up: its index, or -1 for a new one on the selection.
         /// </summary>
         private int m_iEditedSerialNumberData = -1;
+        /// <summary>
+        /// The parked part that the selection holds exactly, revived with its settings, or -1.
+        /// </summary>
+        private int m_iRevivedSerialNumberData = -1;
         private TextPointer m_tpSettingStart;
         private TextPointer m_tpSettingEnd;
 
@@ -150,16 +154,10 @@ namespace JalneLor
             }
 
             m_iEditedSerialNumberData = SerialNumberMgr.IsExactlySelected(selection.Start, selection.End);
+            m_iRevivedSerialNumberData = -1;
             if (m_iEditedSerialNumberData >= 0)
             {
-                SerialNumberData serialNumberData = SerialNumberMgr.GetSerialNumberDataByIndex(m_iEditedSerialNumberData);
-                i_tbFrom.Text = serialNumberData.StartText;
-                i_tbTo.Text = serialNumberData.EndText;
-                i_tbStep.Text = serialNumberData.StepSize.ToString();
-                i_tbRepeat.Text = serialNumberData.CopyCount.ToString();
-                i_rbH8.IsChecked = Radix.Oct == serialNumberData.Radix;
-                i_rbH10.IsChecked = Radix.Dec == serialNumberData.Radix;
-                i_rbH16.IsChecked = Radix.Hex == serialNumberData.Radix;
+                ShowSerialNumberData(SerialNumberMgr.GetSerialNumberDataByIndex(m_iEditedSerialNumberData));
             }
             else
             {
@@ -178,15 +176,37 @@ namespace JalneLor
                     Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_FullUsed);
                     return;
                 }
-                i_tbFrom.Text = selection.Text;
-                i_tbTo.Text = selection.Text;
-                i_tbStep.Text = "1";
-                i_tbRepeat.Text = "1";
+                // A part parked by an edit or by closing the serial numbers comes back with its
+                // settings when its text is selected again.
+                m_iRevivedSerialNumberData = SerialNumberMgr.GetDisabledSerialNumberDataIndex(selection.Start, selection.End);
+                SerialNumberData parkedData = SerialNumberMgr.GetDisabledSerialNumberDataByIndex(m_iRevivedSerialNumberData);
+                if (parkedData != null)
+                {
+                    ShowSerialNumberData(parkedData);
+                }
+                else
+                {
+                    i_tbFrom.Text = selection.Text;
+                    i_tbTo.Text = selection.Text;
+                    i_tbStep.Text = "1";
+                    i_tbRepeat.Text = "1";
+                }
             }
             m_tpSettingStart = selection.Start;
             m_tpSettingEnd = selection.End;
             ShowSerialNumberSetting(true);
             UpdatePreview();
+        }
+
+        private void ShowSerialNumberData(SerialNumberData serialNumberData)
+        {
+            i_tbFrom.Text = serialNumberData.StartText;
+            i_tbTo.Text = serialNumberData.EndText;
+            i_tbStep.Text = serialNumberData.StepSize.ToString();
+            i_tbRepeat.Text = serialNumberData.CopyCount.ToString();
+            i_rbH8.IsChecked = Radix.Oct == serialNumberData.Radix;
+            i_rbH10.IsChecked = Radix.Dec == serialNumberData.Radix;
+            i_rbH16.IsChecked = Radix.Hex == serialNumberData.Radix;
         }
 
         private Radix GetRadix()
@@ -265,9 +285,20 @@ namespace JalneLor
             TextRange trPart = new TextRange(m_tpSettingStart, m_tpSettingEnd);
             m_bSettingText = true;
             trPart.Text = strStartText;
-            SerialNumberMgr.SetSerialNumberData(m_iEditedSerialNumberData, false, trPart.Start, trPart.End, radix, strStartText, strEndText, nStepSize, nCopyCount);
-            m_bSettingText = false;
+            bool bRevive = m_iEditedSerialNumberData < 0 && m_iRevivedSerialNumberData >= 0;
+            int iSerialNumberData = bRevive ? m_iRevivedSerialNumberData : m_iEditedSerialNumberData;
+            SerialNumberData serialNumberData = bRevive ? SerialNumberMgr.GetDisabledSerialNumberDataByIndex(iSerialNumberData) : SerialNumberMgr.GetSerialNumberDataByIndex(iSerialNumberData);
+            SerialNumberMgr.SetSerialNumberData(iSerialNumberData, bRevive, trPart.Start, trPart.End, radix, strStartText, strEndText, nStepSize, nCopyCount);
+            if (serialNumberData != null)
+            {
+                // A part set again or revived holds the value just written, so it is not destroyed.
+                serialNumberData.TextStart = trPart.Start;
+                serialNumberData.TextEnd = trPart.End;
+                serialNumberData.Text = strStartText;
+            }
             SerialNumberMgr.UpdateSerialNumberDataTextByIndex(-1, -1);
+            SerialNumberMgr.UpdateSerialNumberDataPreview();
+            m_bSettingText = false;
             SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
             ShowSerialNumberSetting(false);
             Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true);
@@ -296,27 +327,49 @@ namespace JalneLor
                 e.Handled = true;
                 return;
             }
-            if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Enter)
+            TextSelection selection = i_rtbSerialNumber.Selection;
+            if ((e.Key == Key.Back || e.Key == Key.Delete) && selection.IsEmpty)
             {
-                e.Handled = IsEditBlocked();
+                // The character that the key removes is the edit.
+                TextPointer tpCharacter = selection.Start.GetNextInsertionPosition(e.Key == Key.Back ? LogicalDirection.Backward : LogicalDirection.Forward) ?? selection.Start;
+                e.Handled = e.Key == Key.Back ? IsEditBlocked(tpCharacter, selection.Start) : IsEditBlocked(selection.Start, tpCharacter);
+            }
+            else if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Enter)
+            {
+                e.Handled = IsEditBlocked(selection.Start, selection.End);
             }
         }
 
         private void i_rtbSerialNumber_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = IsEditBlocked();
+            e.Handled = IsEditBlocked(i_rtbSerialNumber.Selection.Start, i_rtbSerialNumber.Selection.End);
         }
 
         /// <summary>
-        /// A numbered part can't be typed over; the boundaries around the edit are kept for the
-        /// manager to move the parts after it.
+        /// Cutting or pasting edits the selection as typing does.
         /// </summary>
-        private bool IsEditBlocked()
+        private void i_rtbSerialNumber_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Command == ApplicationCommands.Cut || e.Command == ApplicationCommands.Paste)
+            {
+                e.Handled = IsEditBlocked(i_rtbSerialNumber.Selection.Start, i_rtbSerialNumber.Selection.End);
+            }
+        }
+
+        /// <summary>
+        /// A numbered part can't be typed over: a selection that holds one blocks the edit. An edit
+        /// inside a part parks it, so its text turns plain until it is selected and set again. The
+        /// parts around the edit are kept for the manager to repair after it.
+        /// </summary>
+        private bool IsEditBlocked(TextPointer tpEditStart, TextPointer tpEditEnd)
         {
             if (SerialNumberMgr.IsReadOnly4RTB(i_rtbSerialNumber))
             {
                 return true;
             }
+            m_bSettingText = true;
+            SerialNumberMgr.DisableSerialNumberData(tpEditStart, tpEditEnd);
+            m_bSettingText = false;
             m_iPreviousSerialNumberData = -1;
             m_iNextSerialNumberData = -1;
             SerialNumberMgr.IsAtBoundaryOfSerialNumberData(i_rtbSerialNumber.Selection, ref m_iPreviousSerialNumberData, ref m_iNextSerialNumberData);
@@ -329,15 +382,23 @@ namespace JalneLor
             {
                 return;
             }
-            if (SerialNumberMgr.GetSerialNumberDataCountInSelectedObject() > 0)
+            // Parked parts follow the edit; the numbered parts are trimmed back to their own text
+            // and repainted. Neither is typing.
+            m_bSettingText = true;
+            SerialNumberMgr.DisableSerialNumberDataValidity(i_rtbSerialNumber.CaretPosition);
+            bool bNumbered = SerialNumberMgr.GetSerialNumberDataCountInSelectedObject() > 0;
+            if (bNumbered)
             {
-                SerialNumberMgr.UpdateSerialNumberDataTextByIndex(m_iPreviousSerialNumberData, m_iNextSerialNumberData);
-                SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
-                Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true, true);
+                SerialNumberMgr.UpdateSerialNumberDataPreviewEx(m_iPreviousSerialNumberData, m_iNextSerialNumberData);
             }
-            else
+            m_bSettingText = false;
+            m_iPreviousSerialNumberData = -1;
+            m_iNextSerialNumberData = -1;
+            SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, false, false);
+            // The serial table prints every object, numbered or not.
+            if (bNumbered || null != Static.SerialNumberDataWnd)
             {
-                SerialNumberMgr.SetTextObjectContentByIndex(SerialNumberMgr.SelectedTextObject, GetEditorText(), false, true, false);
+                Static.MainWindow.ChangeSerialNumberDataWndStatus(true, true, true);
             }
         }
     }

@@ -849,8 +849,8 @@ namespace JalneLor
                 // StartPos is the length of the plain text from the document start to the range
                 // start, plus 2. That text counts each paragraph break as "\r\n", two characters.
                 // For example, 5 characters before the range give StartPos 7.
-                // LoadSerialNumberDataSettings later passes this value to GetPositionAtOffset,
-                // which counts symbol offsets, not characters.
+                // LoadSerialNumberDataSettings finds the position that this character count
+                // means, whatever paragraphs and runs lie before it.
                 serialData.StartPos = 2 + textRange.Text.Length;
                 textRange = new TextRange(this.tpDocumentStart, serialData.TextEnd);
                 serialData.EndPos = 2 + textRange.Text.Length;
@@ -875,12 +875,24 @@ namespace JalneLor
             this.tpDocumentStart = tpDocStart;
             this.tpDocumentEnd = tpDocEnd;
 
+            // A stored position is 2 plus the characters before it, a line break counting 2: the
+            // text is walked until that many characters lie before the pointer. A position past
+            // the text gives null.
+            Func<int, TextPointer> GetPositionAtTextOffset = nPos =>
+            {
+                TextPointer tpPosition = this.tpDocumentStart.GetInsertionPosition(LogicalDirection.Forward);
+                while (null != tpPosition && new TextRange(this.tpDocumentStart, tpPosition).Text.Length < nPos - 2)
+                {
+                    tpPosition = tpPosition.GetNextInsertionPosition(LogicalDirection.Forward);
+                }
+                return tpPosition;
+            };
+
             for (int indx = 0; indx < this.SerialNumberData.Count; indx++)
             {
-                // GetPositionAtOffset returns null for an out-of-range offset.
                 // UpdateSerialNumberDataPreview skips entries with a null pointer.
-                this.SerialNumberData[indx].TextStart = this.tpDocumentStart.GetPositionAtOffset(this.SerialNumberData[indx].StartPos);
-                this.SerialNumberData[indx].TextEnd = this.tpDocumentStart.GetPositionAtOffset(this.SerialNumberData[indx].EndPos);
+                this.SerialNumberData[indx].TextStart = GetPositionAtTextOffset(this.SerialNumberData[indx].StartPos);
+                this.SerialNumberData[indx].TextEnd = GetPositionAtTextOffset(this.SerialNumberData[indx].EndPos);
                 // -1 marks the offsets as consumed while live pointers are in use.
                 this.SerialNumberData[indx].StartPos = -1;
                 this.SerialNumberData[indx].EndPos = -1;
@@ -888,8 +900,8 @@ namespace JalneLor
 
             for (int indx = 0; indx < this.SerialNumberDataDisabled.Count; indx++)
             {
-                this.SerialNumberDataDisabled[indx].TextStart = this.tpDocumentStart.GetPositionAtOffset(this.SerialNumberDataDisabled[indx].StartPos);
-                this.SerialNumberDataDisabled[indx].TextEnd = this.tpDocumentStart.GetPositionAtOffset(this.SerialNumberDataDisabled[indx].EndPos);
+                this.SerialNumberDataDisabled[indx].TextStart = GetPositionAtTextOffset(this.SerialNumberDataDisabled[indx].StartPos);
+                this.SerialNumberDataDisabled[indx].TextEnd = GetPositionAtTextOffset(this.SerialNumberDataDisabled[indx].EndPos);
                 this.SerialNumberDataDisabled[indx].StartPos = -1;
                 this.SerialNumberDataDisabled[indx].EndPos = -1;
             }
