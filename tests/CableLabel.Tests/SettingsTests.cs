@@ -86,7 +86,7 @@ namespace CableLabel.Tests
             Assert.All(new[] { bpac.GetWrapDia(), bpac.GetWrapCir(), bpac.GetFlagDia(), bpac.GetFlagLength(), bpac.GetBlockLength(), bpac.GetModuleLength() }, v => Assert.True(v > 0));
 
             // The preview band is 120 pixels high; the bitmap keeps the label's proportions.
-            string bmp = Path.Combine(Directory.CreateTempSubdirectory("preview").FullName, "preview.bmp");
+            string folder = Directory.CreateTempSubdirectory("preview").FullName, bmp = Path.Combine(folder, "preview.bmp");
             Assert.True(bpac.ExportDocument2Bmp(bmp, 120));
             using (var reader = new BinaryReader(File.OpenRead(bmp)))
             {
@@ -95,6 +95,7 @@ namespace CableLabel.Tests
                 Assert.InRange(height, 118, 120);
                 Assert.InRange(width, bpac.GetPreviewLength() * 118 / bpac.GetLabelWidth(), bpac.GetPreviewLength() * 120 / bpac.GetLabelWidth());
             }
+            Directory.Delete(folder, true);
         }
 
         [Fact]
