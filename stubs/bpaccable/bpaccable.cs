@@ -71,7 +71,7 @@ namespace bpaccable
             get { return settings ?? (settings = XElement.Load(Path.Combine(AppContext.BaseDirectory, "printers.xml"))); }
         }
 
-        private static IEnumerable<XElement> Installed() { return Settings.Elements("Printer"); }
+        internal static IEnumerable<XElement> Installed() { return Settings.Elements("Printer"); }
 
         internal string Name { get { return (string)entry.Attribute("Name"); } }
         public string PortName { get { return (string)entry.Attribute("Port"); } }
@@ -225,7 +225,7 @@ namespace bpaccable
             object id = GetCableAttribute(CableAttribute.bcaMediaId);
             // The label's media is known whatever printer is chosen: it is looked up among the media
             // of all installed printers.
-            var media = id == null ? Printer.LoadedMedia : Printer.Settings.Elements("Printer").Elements("Media").FirstOrDefault(m => (int)m.Attribute("Id") == (int)id);
+            var media = id == null ? Printer.LoadedMedia : Printer.Installed().Elements("Media").FirstOrDefault(m => (int)m.Attribute("Id") == (int)id);
             return media == null ? null : (string)media.Attribute("MM");
         }
         public int GetMediaId() { return Printer.LoadedMedia == null ? -1 : (int)Printer.LoadedMedia.Attribute("Id"); }
