@@ -327,16 +327,20 @@ namespace JalneLor
                 e.Handled = true;
                 return;
             }
-            TextSelection selection = i_rtbSerialNumber.Selection;
-            if ((e.Key == Key.Back || e.Key == Key.Delete) && selection.IsEmpty)
+            if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Enter)
             {
-                // The character that the key removes is the edit.
-                TextPointer tpCharacter = selection.Start.GetNextInsertionPosition(e.Key == Key.Back ? LogicalDirection.Backward : LogicalDirection.Forward) ?? selection.Start;
-                e.Handled = e.Key == Key.Back ? IsEditBlocked(tpCharacter, selection.Start) : IsEditBlocked(selection.Start, tpCharacter);
-            }
-            else if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Enter)
-            {
-                e.Handled = IsEditBlocked(selection.Start, selection.End);
+                // Without a selection, the character that Backspace or Delete removes is the edit.
+                TextSelection selection = i_rtbSerialNumber.Selection;
+                TextPointer tpEditStart = selection.Start, tpEditEnd = selection.End;
+                if (selection.IsEmpty && e.Key == Key.Back)
+                {
+                    tpEditStart = selection.Start.GetNextInsertionPosition(LogicalDirection.Backward) ?? tpEditStart;
+                }
+                else if (selection.IsEmpty && e.Key == Key.Delete)
+                {
+                    tpEditEnd = selection.End.GetNextInsertionPosition(LogicalDirection.Forward) ?? tpEditEnd;
+                }
+                e.Handled = IsEditBlocked(tpEditStart, tpEditEnd);
             }
         }
 
