@@ -176,8 +176,9 @@ namespace JalneLor
                     Message.ErrMsg(ConfigInfoMgr.ErrorMsg.Serial_FullUsed);
                     return;
                 }
-                // A part parked by an edit or by closing the serial numbers comes back with its
-                // settings when its text is selected again.
+                // A part parked by closing the serial numbers comes back with its settings when
+                // its text is selected again. One parked by an edit inside it does not: its text
+                // has changed, so DisableSerialNumberDataValidity has dropped it.
                 m_iRevivedSerialNumberData = SerialNumberMgr.GetDisabledSerialNumberDataIndex(selection.Start, selection.End);
                 SerialNumberData parkedData = SerialNumberMgr.GetDisabledSerialNumberDataByIndex(m_iRevivedSerialNumberData);
                 if (parkedData != null)

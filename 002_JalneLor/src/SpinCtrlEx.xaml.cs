@@ -31,6 +31,7 @@ namespace JalneLor
         private readonly List<UIElement> m_listLostFocusBlock = new List<UIElement>();
         private bool m_bUpdateBaseValueAtTextChanged;
         private bool m_bShowingValue;
+        private string m_strShownText;
 
         public SpinCtrlEx()
         {
@@ -150,6 +151,7 @@ namespace JalneLor
             i_tbValue.Text = (m_bAutoValueStatus && m_strAutoValue != null)
                 ? m_strAutoValue
                 : (m_lfBaseValue / m_curUnitInfo.lfRatio).ToString("F" + m_curUnitInfo.iPrecision, CultureInfo.CurrentCulture);
+            m_strShownText = i_tbValue.Text;
             m_bShowingValue = false;
         }
 
@@ -169,15 +171,23 @@ namespace JalneLor
             {
                 ShowValue();
             }
+            else
+            {
+                m_strShownText = i_tbValue.Text;
+            }
             if (m_lpfnUpdateBaseValue != null)
             {
                 m_lpfnUpdateBaseValue(m_lfBaseValue);
             }
         }
 
+        /// <summary>
+        /// Text that still holds the value last shown or taken is not handed on again: its rounding
+        /// would change the base value.
+        /// </summary>
         private void CommitText(bool bShowValue)
         {
-            if (m_curUnitInfo == null || (m_bAutoValueStatus && i_tbValue.Text == m_strAutoValue))
+            if (m_curUnitInfo == null || i_tbValue.Text == m_strShownText || (m_bAutoValueStatus && i_tbValue.Text == m_strAutoValue))
             {
                 return;
             }
