@@ -182,12 +182,12 @@ namespace JalneLor
         }
 
         /// <summary>
-        /// Text that still holds the value last shown or taken is not handed on again: its rounding
-        /// would change the base value.
+        /// Text that still holds the value last shown or taken (the auto value included) is not
+        /// handed on again: its rounding would change the base value.
         /// </summary>
         private void CommitText(bool bShowValue)
         {
-            if (m_curUnitInfo == null || i_tbValue.Text == m_strShownText || (m_bAutoValueStatus && i_tbValue.Text == m_strAutoValue))
+            if (m_curUnitInfo == null || i_tbValue.Text == m_strShownText)
             {
                 return;
             }
