@@ -173,7 +173,9 @@ namespace JalneLor
             }
             else
             {
-                m_strShownText = i_tbValue.Text;
+                // Typed text the limits changed is not remembered, so Enter or leaving the box
+                // commits it again and shows the value taken.
+                m_strShownText = m_lfBaseValue == lfBaseValue ? i_tbValue.Text : null;
             }
             if (m_lpfnUpdateBaseValue != null)
             {
