@@ -37,6 +37,12 @@ namespace bPACEx4DORRAVEL
         throw new CopyException(_iMaxPage4Printer);
       }
 
+      // An empty list has no label to print.
+      if (dataRecords.Count == 0)
+      {
+        return;
+      }
+
       // Pads the list with empty strings to a whole number of labels, so 7 values on a 3-object
       // template grow to 9 and give 3 labels. This changes the caller's list.
       while (dataRecords.Count % BpacInterface.GetTextObjectCount() != 0)
@@ -63,7 +69,7 @@ namespace bPACEx4DORRAVEL
       }
       BpacInterface.StartPrint(UserSetting.Option, bpaccable.DataSource.bdsDatabase, num, lengthMode);
       int count = 0;
-      // A do-while always runs once, so an empty list would fail on the indexer here.
+      // The list holds at least one label here.
       do
       {
         for (int j = 0; j < BpacInterface.GetTextObjectCount(); j++)

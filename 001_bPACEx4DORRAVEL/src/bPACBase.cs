@@ -192,6 +192,10 @@ namespace bPACEx4DORRAVEL
                 {
                     pathLBX4SaveAs = pathLBXFile;
                 }
+                else if (ret)
+                {
+                    pathLBX4SaveAs = null;	// The earlier file is no save target for the template.
+                }
             }
             catch (Exception ex)
             {

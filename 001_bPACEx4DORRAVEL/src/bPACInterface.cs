@@ -126,9 +126,8 @@ namespace bPACEx4DORRAVEL
             bool bRet = false;
             try
             {
-                // The category is always "Error" and the value is always 0. The value parameter is
-                // ignored.
-                bRet = _bPACBase.TrackEvent("Error", action, errMsg, 0);
+                // The category is always "Error".
+                bRet = _bPACBase.TrackEvent("Error", action, errMsg, value);
             }
             catch (Exception e)
             {
@@ -452,9 +451,10 @@ namespace bPACEx4DORRAVEL
             int nRet = -1;
             try
             {
-                // Label length is derived as module plus both margins, e.g. 40 + 2 + 2 = 44. If
-                // any part returns -1 the sum is wrong rather than -1.
-                nRet = GetModuleLength() + GetMarginLeft() + GetMarginRight();
+                // Label length is derived as module plus both margins, e.g. 40 + 2 + 2 = 44. A module
+                // length of -1 (unreadable) gives -1.
+                int moduleLength = GetModuleLength();
+                nRet = (moduleLength < 0) ? -1 : moduleLength + GetMarginLeft() + GetMarginRight();
 
                 if (updateFlg)
                 {
@@ -1127,14 +1127,17 @@ namespace bPACEx4DORRAVEL
                 var index = mediaNames.IndexOf(mediaName);
                 if (index >= 0)
                 {
-                    // SetCurrentMediaId is skipped when the media is already current, so the
-                    // method returns false in that case even though nothing is wrong.
+                    // SetCurrentMediaId is skipped when the media is already current.
                     int currentMediaId = _bPACBase.GetCurrentMediaId();
                     if (currentMediaId != mediaIds[index])
                     {
                         bRet = _bPACBase.SetCurrentMediaId(mediaIds[index]);
 
                         updatePreviewFlag = true;
+                    }
+                    else
+                    {
+                        bRet = true;
                     }
                 }
             }

@@ -360,8 +360,8 @@ namespace DataBaseInterface
                 //20초 응답 없는 경우 OleDB 문제가 생긴 것으로 프로그램의 응답속도를 위해 OleDB 부분만 강제 취소.
                 if (!ts.Wait(20000))
                     OleDBOutOfMemory = true;
-
-                ts.Dispose();
+                else
+                    ts.Dispose();	// A task still running can't be disposed.
             }
             catch (ThreadAbortException) { }
             finally
@@ -415,7 +415,7 @@ namespace DataBaseInterface
 
                 for (int i = 0; i < table.Columns.Count && i < MAX_COLUMN_COUNT; i++)
                 {
-                    string hdrColumnName = arrHdrName[i];
+                    string hdrColumnName = arrHdrName[i] ?? "F" + (i + 1);	// No sheet name read for this column.
                     hdrColumnName = hdrColumnName.Replace("\r\n", "_");	// newline 및 중간 종료 부호를 _로 대체. [Replace newline and intermediate termination characters with _.]
                     hdrColumnName = hdrColumnName.Replace("\n", "_");	// newline 및 중간 종료 부호를 _로 대체. [Replace newline and intermediate termination characters with _.]
                     hdrColumnName = hdrColumnName.Replace("\v", "");	// Vertical Form Feeds 및 오류 특수 부호 제거. [Remove Vertical Form Feeds and Error Special Signs]
@@ -437,8 +437,11 @@ namespace DataBaseInterface
                 //시트 필터로 최종 변경하면 시트 상의 명칭에서 컬럼명이 다른 것이 확인됨. 시트 방식의 필터가 필요하면 이부분 제거. [If you change it to the final filter with the sheet filter, it is confirmed that the column name in the sheet name is different.]
                 bool isFail = false;
                 // Renaming a column to "F" + (i + 1) throws while another column still holds that
-                // name. Each failed pass is repeated until one full pass succeeds. Afterwards the
+                // name, and headers such as F2, F1 would block each other on every pass. So each
+                // column first takes a name no header holds; then one pass succeeds. Afterwards the
                 // table uses positional names, and the header names exist only in ColumnList.
+                for (int i = 0; i < table.Columns.Count; i++)
+                    table.Columns[i].ColumnName = Guid.NewGuid().ToString();
                 while (!isFail)
                 {
                     isFail = true;

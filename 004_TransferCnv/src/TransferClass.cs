@@ -89,10 +89,10 @@ namespace TransferCnv
                 uint sizeHeader = 0;
                 byte[] btData = null;
                 uint sizeData = 0;
-                // The return value is ignored. If the PD3 could not be read, btHeader and btData
-                // stay null and sizeData stays 0, and later steps work with those values.
-                ModifyPd3Data(pathPd3, uiTransferIndex, pathTransferFile, bIsNetworkPrinter, iDataKind, iCurPrinterID,
-                    ref btHeader, ref sizeHeader, ref btData, ref sizeData);
+                // A PD3 that could not be read or modified ends the transfer.
+                if (!ModifyPd3Data(pathPd3, uiTransferIndex, pathTransferFile, bIsNetworkPrinter, iDataKind, iCurPrinterID,
+                    ref btHeader, ref sizeHeader, ref btData, ref sizeData))
+                    throw new Exception("Modify PD3 data failed.");
 
                 //1 convert blf
                 if (bIsNetworkPrinter)
@@ -1139,16 +1139,14 @@ namespace TransferCnv
             {
                 uint size = 128;
                 byte[] byBuf = new byte[size];
-                // Up to 4 attempts, stopping once as many valid 128-byte headers have been
-                // collected as the printer reports. Headers from earlier attempts stay in the
-                // list.
+                // Up to 4 attempts, stopping once one attempt holds as many valid 128-byte
+                // headers as the printer reports.
                 for (int i = 0; i < 4; i++)
                 {
                     if (NativeMethods.ptfilontm_GetTransferStatus(strIP, Const.OID_PRINTER_TR_NUM, (ushort)Const.OID_PRINTER_TR_NUM.Length, byBuf))
                     {
-                        // The count is built from byBuf[0] and byBuf[1] shifted by one bit, not by
-                        // eight.
-                        iCount = (uint)byBuf[0] | (((uint)byBuf[1]) << 1);
+                        // The count is built from byBuf[0], low byte first.
+                        iCount = (uint)byBuf[0] | (((uint)byBuf[1]) << 8);
                     }
                     else
                     {
@@ -1163,9 +1161,12 @@ namespace TransferCnv
 
                     if (i == 0)
                     {
-                        // The buffer is sized from the first count. A larger count on a later
-                        // attempt still uses this buffer.
                         byHeader = Marshal.AllocHGlobal(intPtrSize * (int)(iCount));
+                    }
+                    else if (iCount > 0)
+                    {
+                        // A later attempt may report more files than the first.
+                        byHeader = Marshal.ReAllocHGlobal(byHeader, (IntPtr)(intPtrSize * (int)(iCount)));
                     }
                     //get file list
                     if (!NativeMethods.ptfilontm_GetFileList(strIP, byHeader, iCount))
@@ -1174,6 +1175,7 @@ namespace TransferCnv
                     }
 
 
+                    listFileHeader.Clear();
                     for (int index = 0; index < iCount; ++index)
                     {
                         PtTrFileHeader fileHeader = (PtTrFileHeader)Marshal.PtrToStructure(byHeader + intPtrSize * index, typeof(PtTrFileHeader));
