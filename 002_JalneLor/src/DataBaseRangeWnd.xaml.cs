@@ -156,7 +156,8 @@ namespace JalneLor
                 // DataGridが参照しているデータや表示行、列数の情報にアクセス
                 // Datatable.Rows, DefaultView, DefaultView[index].Row, 
                 DataRow dataRow = (item.Item as DataRowView).Row;
-                object data = dataRow[item.Column.DisplayIndex];
+                // Grid column i is bound to table column i, wherever the user has dragged it.
+                object data = dataRow[dataArea.Columns.IndexOf(item.Column)];
 
                 result.Add(data.ToString());
             }

@@ -440,6 +440,7 @@ namespace JalneLor
             // この変更中にユーザーが選ぼうとする時があるので、その時は無視するように。
             if (!dataArea.IsEnabled)
             {
+                dataArea.IsEnabledChanged -= DataGrid_IsEnableChanged;	// one handler, however often this runs
                 dataArea.IsEnabledChanged += DataGrid_IsEnableChanged;
                 e.Handled = true;
                 return;

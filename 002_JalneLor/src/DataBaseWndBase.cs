@@ -230,7 +230,8 @@ namespace JalneLor
             // The writer is not disposed, so the MemoryStream stays open for the caller.
             // Code page 0 is the system ANSI code page (App registers the code page provider).
             var stream = new StreamWriter(new MemoryStream(), Encoding.GetEncoding(0));
-            var head = "\"" + string.Join("\",\"", Sourcedata.ColumnList) + "\"";
+            // A quote inside a field is doubled, so the field ends at its own closing quote.
+            var head = "\"" + string.Join("\",\"", Sourcedata.ColumnList.Select(name => name.Replace("\"", "\"\""))) + "\"";
             if (head.Length > maxLength)
             {
                 throw new Exception("Overlong csv line");
@@ -241,7 +242,7 @@ namespace JalneLor
             {
                 // Only the first ColumnList.Count values of a row are written, each wrapped in
                 // quotes.
-                var line = "\"" + string.Join("\",\"", row.ItemArray.Take(Sourcedata.ColumnList.Count)) + "\"";
+                var line = "\"" + string.Join("\",\"", row.ItemArray.Take(Sourcedata.ColumnList.Count).Select(value => value.ToString().Replace("\"", "\"\""))) + "\"";
                 if (line.Length > maxLength)
                 {
                     throw new Exception("Overlong csv line");

@@ -82,7 +82,10 @@ namespace JalneLor
             
             bPACEx4DORRAVEL.WrapUOM UOM = Static.bPAC.GetWrapUOM();
             // WPF raises SelectionChanged only when the index actually changes; only then does the
-            // handler write the mode back and reset visibility.
+            // handler write the mode back and reset visibility. An unchanged mode is refreshed by
+            // calling the handler, since the label's gauge may still differ.
+            if (i_cbWrapUOM.SelectedIndex == (int)UOM)
+                i_cbWrapUOM_SelectionChanged(i_cbWrapUOM, null);
             i_cbWrapUOM.SelectedIndex = (int) UOM;           
             i_cbRepeatText.IsChecked = Static.bPAC.GetWrapRepeat();
 

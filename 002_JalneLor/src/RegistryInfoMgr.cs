@@ -94,6 +94,7 @@ namespace JalneLor
                         // Added to the group itself, so the later read and write loops use the
                         // same names.
                         keyGroup.KeyNameList.AddRange(tmpKey.GetValueNames());
+                        tmpKey.Close();
                     }
                 }
 
@@ -145,7 +146,7 @@ namespace JalneLor
         {
             if (registrykey == null)
             {
-                return false;
+                return null;
             }
 
             object result = null;
@@ -156,6 +157,7 @@ namespace JalneLor
                 if (regdit != null)
                 {
                     result = regdit.GetValue(key);
+                    regdit.Close();
                 }
             }
             catch { }

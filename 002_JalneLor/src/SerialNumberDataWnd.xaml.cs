@@ -155,6 +155,25 @@ namespace JalneLor
                 return;
             }
             int iCntValidTextObj = SerialNumberMgr.GetValidTextObjectCount();
+            // Text object i keeps data column i+1, which is read by its title. Where the list was
+            // rebuilt, a column takes the title and Document of the object now in its place, as an
+            // added column does. Stale titles first take a free name, so moved titles don't collide.
+            List<int> listRetitled = new List<int>();
+            for (int i = 1; i < SerialNumberData.Columns.Count; i++)
+            {
+                if (i > iCntValidTextObj || SerialNumberData.Columns[i].ColumnName != SerialNumberMgr[i - 1].ObjectTextTitle)
+                {
+                    SerialNumberData.Columns[i].ColumnName = Guid.NewGuid().ToString();
+                    if (i <= iCntValidTextObj)
+                        listRetitled.Add(i);
+                }
+            }
+            foreach (int i in listRetitled)
+            {
+                SerialNumberData.Columns[i].ColumnName = SerialNumberMgr[i - 1].ObjectTextTitle;
+                for (int j = 0; j < 2000; j++)
+                    SerialNumberData.Rows[j][i] = SerialNumberMgr[i - 1].Document;
+            }
             //  é‡è¨­è³‡æ–™è¡¨ç„¶å¾Œåˆå§‹
             if (iCntValidTextObj < SerialNumberData.Columns.Count - 1)
             {

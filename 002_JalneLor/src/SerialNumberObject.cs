@@ -191,8 +191,8 @@ namespace JalneLor
 
             // Applies only when no range follows the edit (next is -1) and just a line break
             // remains after the last range. The last range's end is pulled back until its text
-            // equals Text. The two checks above ensure Text is a prefix of the range, so that
-            // equality is reachable.
+            // equals Text. The two checks below ensure Text is a prefix of the range, so that
+            // equality is reachable; a range cut shorter than Text is left as it is.
             if (SerialNumberData.Count > 0 && next < 0)
             {
                 TextRange TR;
@@ -202,7 +202,7 @@ namespace JalneLor
                 {
                     TR_Time = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextStart, SerialNumberData[SerialNumberData.Count - 1].TextEnd);
                     if ((TR_Time.Text == Document.Substring(Document.Length - TR_Time.Text.Length, TR_Time.Text.Length)) &&
-                       ((SerialNumberData[SerialNumberData.Count - 1].Text) == (TR_Time.Text.Substring(0, SerialNumberData[SerialNumberData.Count - 1].Text.Length))))
+                       TR_Time.Text.StartsWith(SerialNumberData[SerialNumberData.Count - 1].Text, StringComparison.Ordinal))
                     {
                         while (TR_Time.Text != SerialNumberData[SerialNumberData.Count - 1].Text)
                         {

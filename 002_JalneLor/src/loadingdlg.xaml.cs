@@ -22,6 +22,7 @@ namespace JalneLor
             m_lpfnMethod = lpfnMethod;
             m_objParam = objParam;
             m_bIsLogicProc = bIsLogicProc;
+            lowPriority = _lowPriority;
             InitializeComponent();
         }
 

@@ -725,7 +725,11 @@ namespace JalneLor
             }
             catch (Exception)
             { 
-            
+                // A media check that throws reports the media error; null would read as success.
+                if (WndEvent.CheckMediaNameInCurPrinter == eWndEvent)
+                {
+                    objReturn = ConfigInfoMgr.ErrorMsg.PrinterOfflineOrMediaFailed;
+                }
             }
 
             // Only the call that set the event clears it, after nested calls have returned.
@@ -1322,6 +1326,7 @@ namespace JalneLor
             }
             catch (Exception exp)
             {
+                LbxFileReading = false;
                 // Errors are matched by message text, and no usable printer ends the app.
                 if (exp.Message == ConfigInfoMgr.ErrorMsg.UsablePrinterNotFound)
                 {
@@ -1533,6 +1538,7 @@ namespace JalneLor
             }
             catch (Exception exp)
             {
+                LbxFileReading = false;
                 if (exp.Message == ConfigInfoMgr.ErrorMsg.UsablePrinterNotFound)
                 {
                     Message.ErrMsg(exp.Message);

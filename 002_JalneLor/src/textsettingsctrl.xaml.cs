@@ -773,7 +773,10 @@ namespace JalneLor
                 {
                     return s;
                 }
-                return new System.Drawing.FontFamily(s).Name;
+                using (var fontFamily = new System.Drawing.FontFamily(s))
+                {
+                    return fontFamily.Name;
+                }
             }
             catch
             {
