@@ -1145,7 +1145,7 @@ namespace TransferCnv
                 {
                     if (NativeMethods.ptfilontm_GetTransferStatus(strIP, Const.OID_PRINTER_TR_NUM, (ushort)Const.OID_PRINTER_TR_NUM.Length, byBuf))
                     {
-                        // The count is built from byBuf[0], low byte first.
+                        // The count is byBuf[0] (low byte) and byBuf[1] (high byte).
                         iCount = (uint)byBuf[0] | (((uint)byBuf[1]) << 8);
                     }
                     else
