@@ -426,8 +426,7 @@ namespace DataBaseInterface
                     // the loop suffixes again, so Name, Name1, Name gives Name, Name1, Name11.
                     while (multiNames.ContainsKey(hdrColumnName))
                     {
-                        string temp = hdrColumnName;
-                        hdrColumnName = temp + multiNames[temp]++;	// "columnname" -> "columnname1"
+                        hdrColumnName = hdrColumnName + multiNames[hdrColumnName]++;	// "columnname" -> "columnname1"
                     }
                     multiNames.Add(hdrColumnName, 1);				// Add column names to be used
                     this.ColumnList.Add(hdrColumnName);				// Add the adjusted name to the columntable.
@@ -435,16 +434,16 @@ namespace DataBaseInterface
 
                 //모든 시트에 대해 Ado Net로 읽기가 끝나면 Header 컬럼이 존재해도 실제 변경된 Column Name은 [시트명_숫자]로 자동 변경됨. [After reading with Ado Net for all sheets, the actual changed Column Name changes to [sheet name_number] automatically even if the header column exists.]
                 //시트 필터로 최종 변경하면 시트 상의 명칭에서 컬럼명이 다른 것이 확인됨. 시트 방식의 필터가 필요하면 이부분 제거. [If you change it to the final filter with the sheet filter, it is confirmed that the column name in the sheet name is different.]
-                bool isFail = false;
+                bool allRenamed = false;
                 // Renaming a column to "F" + (i + 1) throws while another column still holds that
                 // name, and headers such as F2, F1 would block each other on every pass. So each
                 // column first takes a name no header holds; then one pass succeeds. Afterwards the
                 // table uses positional names, and the header names exist only in ColumnList.
                 for (int i = 0; i < table.Columns.Count; i++)
                     table.Columns[i].ColumnName = Guid.NewGuid().ToString();
-                while (!isFail)
+                while (!allRenamed)
                 {
-                    isFail = true;
+                    allRenamed = true;
                     for (int i = 0; i < table.Columns.Count; i++)
                     {
                         try
@@ -453,7 +452,7 @@ namespace DataBaseInterface
                         }
                         catch
                         {
-                            isFail = false;
+                            allRenamed = false;
                         }
                     }
                 }
@@ -604,8 +603,7 @@ namespace DataBaseInterface
         /// <returns></returns>
         public int GetSelectCount()
         {
-            List<int> temp = GetSelectIndexs();
-            return temp.Count;
+            return GetSelectIndexs().Count;
         }
 
         private bool CheckSpaceOnlySheetname(string sheetname)
