@@ -19,7 +19,7 @@ namespace TransferCnv
 	internal class TransferErrorCode
 	{
 		public const string OKEY = "OK!";
-		public const string INITIAl_PRINTER_FAILED = "Initial Printer Failed!";
+		public const string INITIAL_PRINTER_FAILED = "Initial Printer Failed!";
 		public const string GENERATE_PAF_FILE_FAILED = "Generate PAF file failed!";
 		public const string CONVERT_PAF_FILE_TO_PD3_FILE_FAILED = "Convert PAF file to PD3 file failed!";
 		public const string GENERATE_CSV_FILE_FAILED = "Generate CSV file failed!";

@@ -43,7 +43,7 @@ namespace TransferCnv
                 // "0102".
                 if (!NativeMethods.TrCnv_Initialize(iPrinterId.ToString("X4")))
                 {
-                    throw new Exception("Initial Printer Failed!");
+                    throw new Exception(TransferErrorCode.INITIAL_PRINTER_FAILED);
                 }
 
                 // Transfer IDs always start at 1. Only the upper bound comes from the printer.
@@ -107,7 +107,7 @@ namespace TransferCnv
                 //2 Open the printer thru the Printer Port.
                 if (!NativeMethods.TrCnv_Initialize(iCurPrinterID.ToString("X4")))
                 {
-                    throw new Exception("Initial Printer Failed!");
+                    throw new Exception(TransferErrorCode.INITIAL_PRINTER_FAILED);
                 }
                 //3 write blf
                 if (bIsNetworkPrinter)
@@ -162,10 +162,10 @@ namespace TransferCnv
                         // The counter reaches 400 only when no poll produced a matching status, so
                         // a timeout is reported before the send result is checked.
                         if(i >= 400)
-                            throw new Exception("pttmnet.SendFileLk timeout.");
+                            throw new Exception(TransferErrorCode.PTTMNET_SENDFILELK_TIMEOUT);
 
                         if (iRetCode != 0)
-                            throw new Exception("Send BLF file failed!");
+                            throw new Exception(TransferErrorCode.SEND_BLF_FILE_FAILED);
 
                         bResult = true;
                     }
@@ -174,13 +174,13 @@ namespace TransferCnv
                 {
                     // Send Initial Cmd to printer
                     if (!SendInitialCmd2Printer(bIsNetworkPrinter))
-                        throw new Exception("Send initial cmd to printer failed.");
+                        throw new Exception(TransferErrorCode.SEND_INITIAL_CMD_2_PRINTER_FAILED);
 
                     // Get Printer status
                     uint sizeByHeader = 32;
                     byte[] byHeader = new byte[sizeByHeader];
                     if(!GetPrinterStatus(bIsNetworkPrinter, null, ref byHeader))
-                        throw new Exception("Get Printer status failed.");
+                        throw new Exception(TransferErrorCode.GET_PRINTER_STATUS_FAILED);
 
                     // Start transfer
                     byte[] info = new byte[sizeByHeader];
@@ -190,7 +190,7 @@ namespace TransferCnv
                     if(NativeMethods.TRDRV_TRSendFileEx(btHeader, sizeHeader, btData, ref sizeData,
                         info, 1200000, new CallbackDelegate(SetPercent)
                         ) != (uint)TR_ERR_Type.TRSuccess)
-                        throw new Exception("Send BLF file failed!");
+                        throw new Exception(TransferErrorCode.SEND_BLF_FILE_FAILED);
                     bResult = true;
                 }
             }
@@ -239,7 +239,7 @@ namespace TransferCnv
                     // 2. Open the printer port
                     if (!NativeMethods.ptfilontm_Open())
                     {
-                        throw new Exception("pttmnet.Open() failed!");
+                        throw new Exception(TransferErrorCode.PTTMNET_OPEN_FAILED);
                     }
 
                     //for close port when exception
@@ -250,31 +250,31 @@ namespace TransferCnv
                     btStatusRes = new byte[sizeByHeader];
                     if(!GetPrinterStatus(bIsNetworkPrinter, strIP, ref btStatusRes))
                     {
-                        throw new Exception("Get Printer status failed.");
+                        throw new Exception(TransferErrorCode.GET_PRINTER_STATUS_FAILED);
                     }
 
 
                     // 4. Open target printer port.
                     if (!NativeMethods.pttmnet_PTFileInitNet(strIP))
                     {
-                        throw new Exception("Initial network Printer failed!");
+                        throw new Exception(TransferErrorCode.INVALID_NETWORK_PRINTER_FAILED);
                     }
 
                     // 5. Check if the printer is ready for data tansfer
                     if (!NativeMethods.ptfilontm_IsReady(strIP))
                     {
-                        throw new Exception("Network printer is not ready!");
+                        throw new Exception(TransferErrorCode.NETWORK_PRINTER_ISNOTREADY);
                     }
 
                     // 6. Lock the netowrk port to prevent other client connects to the printer
                     if (NativeMethods.pttmnet_LockPort() != 0)
                     {
-                        throw new Exception("pttmnet.LockPort() failed!");
+                        throw new Exception(TransferErrorCode.PTTMNET_LOCKPORT_FAILED);
                     }
 
                     //7. send The initial command to printer.
                     if (!SendInitialCmd2Printer(bIsNetworkPrinter))
-                        throw new Exception("Send initial cmd to printer failed.");
+                        throw new Exception(TransferErrorCode.SEND_INITIAL_CMD_2_PRINTER_FAILED);
                 }
                 else
                 { 
@@ -349,7 +349,7 @@ namespace TransferCnv
                     // Unlock port 
                     if (NativeMethods.pttmnet_UnlockPort() != 0)
                     {
-                        throw new Exception("pttmnet.UnlockPort() failed!");
+                        throw new Exception(TransferErrorCode.PTTMNET_UNLOCKPORT_FAILED);
                     }
                 }
                 catch (Exception ex)
@@ -394,7 +394,7 @@ namespace TransferCnv
 
                 if (!NativeMethods.TrCnv_Initialize(iCurPrinterID.ToString("X4")))
                 {
-                    throw new Exception("Initial Printer Failed!");
+                    throw new Exception(TransferErrorCode.INITIAL_PRINTER_FAILED);
                 }
 
                 if (bIsNetworkPrinter)
@@ -402,7 +402,7 @@ namespace TransferCnv
                     strIP = GetIP4NetworkTransfer(strCurPrinterName);
                     if (!NativeMethods.ptfilontm_Open())
                     {
-                        throw new Exception("pttmnet.Open() failed!");
+                        throw new Exception(TransferErrorCode.PTTMNET_OPEN_FAILED);
                     }
 
                     bIsPrinterPortOpen = true;
@@ -420,7 +420,7 @@ namespace TransferCnv
                     NativeMethods.TRDRV_TRInitPrinter(strCurPrinterName, "000000000");
                     // Get Printer status
                     if(!SendInitialCmd2Printer(bIsNetworkPrinter))
-                        throw new Exception("Send initial cmd to printer failed.");
+                        throw new Exception(TransferErrorCode.SEND_INITIAL_CMD_2_PRINTER_FAILED);
                     
                     uint sizeByHeader = 32;
                     btStatusRes = new byte[sizeByHeader];
@@ -790,14 +790,14 @@ namespace TransferCnv
             {
                 if (!NativeMethods.TrCnv_CnvPd3ToBlfW(pathPd3, pathBlf))
                 {
-                    throw new Exception("Convert PD3 file to PAF file failed!");
+                    throw new Exception(TransferErrorCode.CONVERT_PD3_FILE_TO_BLF_FILE_FAILED);
                 }
             }
             else
             {
                 if (!NativeMethods.TrCnv_CnvPd3ToBlf(pathPd3, pathBlf))
                 {
-                    throw new Exception("Convert PD3 file to PAF file failed!");
+                    throw new Exception(TransferErrorCode.CONVERT_PD3_FILE_TO_BLF_FILE_FAILED);
                 }
             }
         }
@@ -828,7 +828,7 @@ namespace TransferCnv
             // Throws rather than returning empty, so callers never send to an empty address.
             if (string.IsNullOrEmpty(strIP))
             {
-                throw new Exception("Get Printer IP address Failed!");
+                throw new Exception(TransferErrorCode.GET_PRINTER_IP_ADDRESS_FAILED);
             }
             return strIP;
         }
@@ -861,18 +861,18 @@ namespace TransferCnv
             {
                 // Throws instead of returning false. Temporary files from this transfer are not
                 // cleaned up on this path.
-                throw new Exception("Generate PAF file failed!");
+                throw new Exception(TransferErrorCode.GENERATE_PAF_FILE_FAILED);
             }
 
             //2. Convert to PD3
             pathPd3 = strTempPath + "\\" + strGUID4Transfer + ".pd3";
             if (!GeneratePd3ForPaf(pathPaf, pathPd3))
             {
-                throw new Exception("Convert PAF file to PD3 file failed!");
+                throw new Exception(TransferErrorCode.CONVERT_PAF_FILE_TO_PD3_FILE_FAILED);
             }
 
             // 3 do the transfer proc.
-            bRet = TransferProc(uiTransferIndex, pathLBX, (int)(Const.TR_KIND_TEMPLATE), 
+            bRet = TransferProc(uiTransferIndex, pathLBX, Const.TR_KIND_TEMPLATE, 
                 strTempPath, strGUID4Transfer, pathPd3, 
                 strCurPrinterName, strCurPrinterPortName, iCurPrinterID, bIsNetworkPrinter);
 
@@ -882,7 +882,7 @@ namespace TransferCnv
             listFilePath4Transfer.Add(pathPd3);
             // Cleanup runs whether or not the transfer succeeded. It is skipped only when PAF or
             // PD3 generation throws.
-            ClearLocalData4Tranfer(listFilePath4Transfer, strTempPath, strGUID4Transfer);
+            ClearLocalData4Transfer(listFilePath4Transfer, strTempPath, strGUID4Transfer);
             listFilePath4Transfer.Clear();
             listFilePath4Transfer = null;
 
@@ -911,11 +911,11 @@ namespace TransferCnv
             pathPd3 = strTempPath + "\\" + strGUID4Transfer + ".pd3";
             if (!GeneratePd3ForCsv(pathCSV, pathPd3))
             {
-                throw new Exception("Convert CSV file to PD3 file failed!");
+                throw new Exception(TransferErrorCode.CONVERT_CSV_FILE_TO_PD3_FILE_FAILED);
             }
 
             //2. do the transfer proc.
-            bRet = TransferProc(uiTransferIndex, pathCSV, (int)(Const.TR_KIND_DATABASE), 
+            bRet = TransferProc(uiTransferIndex, pathCSV, Const.TR_KIND_DATABASE, 
                 strTempPath, strGUID4Transfer, pathPd3, strCurPrinterName, strCurPrinterPortName, iCurPrinterID, 
                 bIsNetworkPrinter);
 
@@ -923,7 +923,7 @@ namespace TransferCnv
             List<string> listFilePath4Transfer = new List<string>();
             
             listFilePath4Transfer.Add(pathPd3);
-            ClearLocalData4Tranfer(listFilePath4Transfer, strTempPath, strGUID4Transfer);
+            ClearLocalData4Transfer(listFilePath4Transfer, strTempPath, strGUID4Transfer);
             listFilePath4Transfer.Clear();
             listFilePath4Transfer = null;
 
@@ -952,7 +952,7 @@ namespace TransferCnv
         /// <param name="listFilePath4Transfer"></param>
         /// <param name="strSystemTempPath"></param>
         /// <param name="strGUID4Transfer"></param>
-        private static void ClearLocalData4Tranfer(List<string> listFilePath4Transfer, string strSystemTempPath, string strGUID4Transfer)
+        private static void ClearLocalData4Transfer(List<string> listFilePath4Transfer, string strSystemTempPath, string strGUID4Transfer)
         {
             #region delete the temp file in system temp directory.
             if (listFilePath4Transfer != null)
@@ -999,20 +999,20 @@ namespace TransferCnv
 
             // 1. Get print server handle
             IntPtr hPrintServer;
-            if (!NativeMethods.WinSpool_OpenPrinter((string)strPrinterName, out hPrintServer, (IntPtr)0))
+            if (!NativeMethods.WinSpool_OpenPrinter(strPrinterName, out hPrintServer, IntPtr.Zero))
             {
                 return portName;
             }
 
             // 2. Get memory size to allocate print infomation.
-            IntPtr infoPtr = (IntPtr)0;
+            IntPtr infoPtr = IntPtr.Zero;
             int pcbNeeded;
             // The first call passes no buffer so that only the required size comes back in
             // pcbNeeded.
-            NativeMethods.WinSpool_GetPrinter(hPrintServer, 5, (IntPtr)0, 0, out pcbNeeded);
+            NativeMethods.WinSpool_GetPrinter(hPrintServer, 5, IntPtr.Zero, 0, out pcbNeeded);
             if (pcbNeeded <= 0)
             {
-                NativeMethods.WinSpool_ClosePrinter((IntPtr)hPrintServer);
+                NativeMethods.WinSpool_ClosePrinter(hPrintServer);
                 return portName;
             }
 
@@ -1022,14 +1022,14 @@ namespace TransferCnv
             if (!NativeMethods.WinSpool_GetPrinter(hPrintServer, 5, infoPtr, pcbNeeded, out pcbNeeded2))
             {
                 Marshal.FreeHGlobal(infoPtr);
-                NativeMethods.WinSpool_ClosePrinter((IntPtr)hPrintServer);
+                NativeMethods.WinSpool_ClosePrinter(hPrintServer);
                 return portName;
             }
 
             //4. Get port information
             PRINTER_INFO_5 setting = (PRINTER_INFO_5)Marshal.PtrToStructure(infoPtr, typeof(PRINTER_INFO_5));
             Marshal.FreeHGlobal(infoPtr);
-            NativeMethods.WinSpool_ClosePrinter((IntPtr)hPrintServer);
+            NativeMethods.WinSpool_ClosePrinter(hPrintServer);
 
             portName = setting.pPortName;
             return portName;
@@ -1129,7 +1129,7 @@ namespace TransferCnv
         /// <returns></returns>
         private static List<PtTrFileHeader> ptfilontm_GetFileList(string strIP)
         {
-            int intPtrSize = Marshal.SizeOf(typeof(PtTrFileHeader));
+            int fileHeaderSize = Marshal.SizeOf(typeof(PtTrFileHeader));
             //* Get the file list
             List<PtTrFileHeader> listFileHeader = new List<PtTrFileHeader>();
             uint iCount = 0;
@@ -1161,12 +1161,12 @@ namespace TransferCnv
 
                     if (i == 0)
                     {
-                        byHeader = Marshal.AllocHGlobal(intPtrSize * (int)(iCount));
+                        byHeader = Marshal.AllocHGlobal(fileHeaderSize * (int)(iCount));
                     }
                     else if (iCount > 0)
                     {
                         // A later attempt may report more files than the first.
-                        byHeader = Marshal.ReAllocHGlobal(byHeader, (IntPtr)(intPtrSize * (int)(iCount)));
+                        byHeader = Marshal.ReAllocHGlobal(byHeader, (IntPtr)(fileHeaderSize * (int)(iCount)));
                     }
                     //get file list
                     if (!NativeMethods.ptfilontm_GetFileList(strIP, byHeader, iCount))
@@ -1178,7 +1178,7 @@ namespace TransferCnv
                     listFileHeader.Clear();
                     for (int index = 0; index < iCount; ++index)
                     {
-                        PtTrFileHeader fileHeader = (PtTrFileHeader)Marshal.PtrToStructure(byHeader + intPtrSize * index, typeof(PtTrFileHeader));
+                        PtTrFileHeader fileHeader = (PtTrFileHeader)Marshal.PtrToStructure(byHeader + fileHeaderSize * index, typeof(PtTrFileHeader));
                         //* Actual data structure information
                         if (fileHeader.HeaderSize == 128)
                         {
@@ -1241,7 +1241,7 @@ namespace TransferCnv
                 byHeader = Marshal.AllocHGlobal(headerSize * (int)iCount);
 
                 //Then get file list with nDataSize.
-                if (func(byHeader, ref iCount, Const.GetFileListTimeOut) != 0)
+                if (func(byHeader, ref iCount, Const.GetFileListTimeOut) != (uint)TR_ERR_Type.TRSuccess)
                 {
                     return null;
                 }
