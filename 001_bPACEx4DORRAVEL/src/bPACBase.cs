@@ -390,7 +390,7 @@ namespace bPACEx4DORRAVEL
         /// </summary>
         public bool ExportDocument2Bmp(string pathExportFile, double exportHeight)
         {
-            if (document == null || string.IsNullOrEmpty(pathExportFile) || exportHeight < 1.0 || exportHeight > 999.9)
+            if (document == null || string.IsNullOrEmpty(pathExportFile) || exportHeight < Constant.MIN_EXPORT_FILE_HEIGHT || exportHeight > Constant.MAX_EXPORT_FILE_HEIGHT)
             {
                 return false;
             }
@@ -402,7 +402,7 @@ namespace bPACEx4DORRAVEL
                 // The third argument is the resolution in dots per inch at which the label's width
                 // (in twips, 1440 an inch) is exportHeight pixels, truncated toward zero. Example:
                 // height 100 and width 720 give 100 * 1440 / 720 = 200.
-                ret = document.Export(bpaccable.ExportType.bexBmp, pathExportFile, (int)(exportHeight * 1440 / document.Width));
+                ret = document.Export(bpaccable.ExportType.bexBmp, pathExportFile, (int)(exportHeight * Constant.DPI_PER_INCH / document.Width));
             }
             catch (Exception ex)
             {
@@ -1244,7 +1244,7 @@ namespace bPACEx4DORRAVEL
         /// </summary>
         public bool SetBlockSize(int blockSize)
         {
-            if (document == null || blockSize < 1 || blockSize > 50)
+            if (document == null || blockSize < Constant.MIN_BLOCK_SIZE || blockSize > Constant.MAX_BLOCK_SIZE)
             {
                 return false;
             }
@@ -1358,7 +1358,7 @@ namespace bPACEx4DORRAVEL
         /// </summary>
         public bool SetFontSize(int fontSize)
         {
-            if (document == null || fontSize < 10 || fontSize > 9999)
+            if (document == null || fontSize < Constant.MIN_FONT_SIZE || fontSize > Constant.MAX_FONT_SIZE)
             {
                 return false;
             }

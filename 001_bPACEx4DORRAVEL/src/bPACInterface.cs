@@ -63,7 +63,7 @@ namespace bPACEx4DORRAVEL
 
                 // Selection starts on the first text object. The media lists stay empty until a
                 // document is opened, the cable type is set or a printer is set.
-                selectedIndex = 0;
+                selectedIndex = Constant.DEF_SELECTED_TEXT_OBJ_IDX;
 
                 mediaIdList = new List<int>();
                 mediaNameMMList = new List<string>();
@@ -313,7 +313,7 @@ namespace bPACEx4DORRAVEL
         public bool ExportDocument2Bmp(string pathExportFile, double exportHeight)
         {
             // The export height must lie between 1 and 999.9.
-            if ((null == _bPACBase) || string.IsNullOrEmpty(pathExportFile) || (exportHeight < 1) || (exportHeight > 999.9))
+            if ((null == _bPACBase) || string.IsNullOrEmpty(pathExportFile) || (exportHeight < Constant.MIN_EXPORT_FILE_HEIGHT) || (exportHeight > Constant.MAX_EXPORT_FILE_HEIGHT))
             {
                 return false;
             }
@@ -716,8 +716,8 @@ namespace bPACEx4DORRAVEL
                 
             // Applied after the line cut, so the 256-character limit counts the kept lines and
             // their newlines.
-            if (text.Length > 256) {
-                text = text.Substring(0, 256);
+            if (text.Length > Constant.TEXT_OBJECT_CONTENT_LENGTH_LIMIT) {
+                text = text.Substring(0, Constant.TEXT_OBJECT_CONTENT_LENGTH_LIMIT);
             }
 
                 string oldText = _bPACBase.GetTextObjectContentByIndex(i);
@@ -1106,13 +1106,13 @@ namespace bPACEx4DORRAVEL
                 List<int> mediaIds = _bPACBase.GetSupportedMediaIds();
                 // The unit is inferred from the name. A double quote means inch and "mm" means
                 // metric. Names with neither fall through with mediaNames null and fail.
-                if (mediaName.Contains("\""))
+                if (mediaName.Contains(Constant.UNIT_TYPE_INCH_STRING))
                 {
                     // Reads the cached lists from UpdateSupportedMediaNames, while the IDs above
                     // are fetched fresh. The lengths are checked before they are paired.
                     mediaNames = GetSupportedMediaNamesByUnit(UnitType.Inch);
                 }
-                else if (mediaName.Contains("mm"))
+                else if (mediaName.Contains(Constant.UNIT_TYPE_MM_STRING))
                 {
                     mediaNames = GetSupportedMediaNamesByUnit(UnitType.MM);
                 }
@@ -1255,7 +1255,7 @@ namespace bPACEx4DORRAVEL
         public bool SetBlockSize(int blockSize)
         {
             // Block size is accepted only in the range 1 to 50.
-            if ((null == _bPACBase) || (blockSize < 1) || (blockSize > 50))
+            if ((null == _bPACBase) || (blockSize < Constant.MIN_BLOCK_SIZE) || (blockSize > Constant.MAX_BLOCK_SIZE))
             {
                 return false;
             }
@@ -1369,7 +1369,7 @@ namespace bPACEx4DORRAVEL
         public bool SetFontSize(int fontSize)
         {
             // Font size is accepted only in the range 10 to 9999, in SDK units.
-            if ((null == _bPACBase) || (fontSize < 10) || (fontSize > 9999))
+            if ((null == _bPACBase) || (fontSize < Constant.MIN_FONT_SIZE) || (fontSize > Constant.MAX_FONT_SIZE))
             {
                 return false;
             }
