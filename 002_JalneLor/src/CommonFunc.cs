@@ -42,7 +42,7 @@ namespace JalneLor
             // The value is rounded twice: first to precision digits, then to one decimal. For
             // example, 1000 * 25.4 / 1440 = 17.638..., which becomes 17.64 with precision 2, then
             // 17.6.
-            double dTemp = Convert.ToDouble((dpi * 25.4 / 1440).ToString("F" + precision.ToString()));
+            double dTemp = Convert.ToDouble((dpi * bPACEx4DORRAVEL.Constant.MM_PER_INCH / Const.POINT_PER_INCH).ToString("F" + precision.ToString()));
             string str = dTemp.ToString("N1");
             return Convert.ToDouble(str);
         }
@@ -50,7 +50,7 @@ namespace JalneLor
         {
             // 1000 / 1440 = 0.6944... becomes 0.694 with precision 3, then 0.69 from N2. Parsing
             // uses the current culture.
-            double dTemp = Convert.ToDouble((dpi * 1 / 1440.0).ToString("F" + precision.ToString()));
+            double dTemp = Convert.ToDouble((dpi / Const.POINT_PER_INCH).ToString("F" + precision.ToString()));
             string str = dTemp.ToString("N2");
             return Convert.ToDouble(str);
         }

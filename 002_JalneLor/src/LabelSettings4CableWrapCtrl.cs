@@ -56,13 +56,13 @@ namespace JalneLor
                 this.i_scDiameter.Initial(Static.MainWindow, new UpdateBaseValue(this.i_scDiameter_UpdateValue), Double.NaN, Double.NaN, false);
                 // Base unit is 1/1440 inch: 1440 per inch and 1440 / 25.4 = 56.6929 per mm, so 10
                 // mm is about 567 base units.
-                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
-                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
+                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1.0);
+                this.i_scDiameter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
                 this.m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scDiameter, Static.bPAC.GetWrapDia));
 
                 this.i_scPerimeter.Initial(Static.MainWindow, new UpdateBaseValue(this.i_scPerimeter_UpdateValue), Double.NaN, Double.NaN, false);
-                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
-                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
+                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1.0);
+                this.i_scPerimeter.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
                 this.m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scPerimeter, Static.bPAC.GetWrapCir));
             }
 

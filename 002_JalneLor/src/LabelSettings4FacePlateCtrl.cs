@@ -50,8 +50,8 @@ namespace JalneLor
             if (m_listSpinCtrlExInfo != null)
             {
                 this.i_scLabelLength.Initial(Static.MainWindow, new UpdateBaseValue(this.i_scLabelLength_UpdateValue), Double.NaN, Double.NaN, false);
-                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
-                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
+                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1.0);
+                this.i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
                 this.m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scLabelLength, Static.bPAC.GetPreviewLength));
             }
         }

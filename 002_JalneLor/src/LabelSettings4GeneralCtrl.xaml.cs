@@ -49,8 +49,8 @@ namespace JalneLor
                 i_scLabelLength.Initial(Static.MainWindow, this.i_scLabelLength_UpdateValue, double.NaN, double.NaN, false);
                 // The base unit is 1/1440 inch, since 1440 / 25.4 = 56.6929 per mm. For example,
                 // 10 mm is about 567 base units.
-                i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.692913385826778d, 1);
-                i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440, 0.1);
+                i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1);
+                i_scLabelLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
                 i_scLabelLength.SetAutoValueStringAndNotifyProc(ConfigInfoMgr.UIString.LabelSetting_Auto, i_scLabelLength_UpdateAutoValueStatus);
                 i_scLabelLength.AddUIElement4LostFocusBlock(this.i_cbAutoLength);
 

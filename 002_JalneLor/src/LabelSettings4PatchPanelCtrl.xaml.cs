@@ -45,8 +45,8 @@ namespace JalneLor
                 i_scBlockLength.Initial(Static.MainWindow, this.i_scBlockLength_UpdateValue, double.NaN, double.NaN, false);
                 // This uses the same 1/1440 inch base as the label length: 1 inch is 1440 units
                 // and 1 mm is about 56.69.
-                i_scBlockLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.692913385826778d, 1);
-                i_scBlockLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440, 0.1);
+                i_scBlockLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1);
+                i_scBlockLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
 
                 // The delegate reads the block length from the engine on every call.
                 m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(this.i_scBlockLength, delegate { return Static.bPAC.GetBlockLength(); }));
@@ -54,7 +54,7 @@ namespace JalneLor
 
             // Unlike the block length, this box is always set up. It takes the limits 1 and 50
             // with a factor of 1, so the number shown is the number sent to the engine.
-            i_scBlockSize.Initial(Static.MainWindow, this.i_scBlockSize_UpdateValue, 1d, 50, false);
+            i_scBlockSize.Initial(Static.MainWindow, this.i_scBlockSize_UpdateValue, Constant.MIN_BLOCK_SIZE, Constant.MAX_BLOCK_SIZE, false);
             i_scBlockSize.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 0, 1d, 1d);
         }
 

@@ -32,8 +32,8 @@ namespace JalneLor
                 i_scModuleLength.Initial(Static.MainWindow, new UpdateBaseValue(i_scModuleLength_UpdateValue), double.NaN, double.NaN, false);
                 // 56.69291338582678 is 1440 divided by 25.4, so the mm and inch rows share the
                 // same 1440-per-inch base.
-                i_scModuleLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, 56.69291338582678, 1.0);
-                i_scModuleLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, 1440.0, 0.1);
+                i_scModuleLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.MM, ConfigInfoMgr.ConfigInfo.UnitType.MM, 1, Const.POINT_PER_MM, 1.0);
+                i_scModuleLength.AddUnitInfo(bPACEx4DORRAVEL.UnitType.Inch, ConfigInfoMgr.ConfigInfo.UnitType.Inch, 2, Const.POINT_PER_INCH, 0.1);
                 m_listSpinCtrlExInfo.Add(new SpinCtrlExInfo(i_scModuleLength, Static.bPAC.GetModuleLength));
             }
 

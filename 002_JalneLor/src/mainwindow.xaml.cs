@@ -1956,7 +1956,7 @@ namespace JalneLor
         /// <summary>
         /// 用于文件转存的Thread
         /// </summary>
-        /// <param name="objParam">objParam[0-3] = {printertype, isCsv,CsvDataGetters,win32name}</param>
+        /// <param name="objParam">objParam[0-3] = {transferIndex, isCsv,CsvDataGetters,win32name}</param>
         /// <returns></returns>
         private object MainMenu_Transfer_Click(object objParam)
         {
@@ -1971,7 +1971,7 @@ namespace JalneLor
                 // objParams follows the layout built in the menu handler: [0] transfer id, [1] CSV
                 // flag, [2] CSV data getter or null, [3] names already on the printer. Unboxing to
                 // UInt32 only succeeds if the id was boxed as a UInt32.
-                UInt32 printertype = (UInt32)objParams[0];
+                UInt32 transferIndex = (UInt32)objParams[0];
                 bool isCSV = (bool)objParams[1];
 
                 // Save current data as lbx
@@ -1998,8 +1998,8 @@ namespace JalneLor
                 {
                     // With no saved file name, the temporary LBX is named after the transfer id,
                     // for example 3.lbx.
-                    lbxFileName = tempPath + "\\" + printertype.ToString() + ".lbx";
-                    if (!bPAC.SaveAs(tempPath + "\\" + printertype.ToString() + ".lbx", false))
+                    lbxFileName = tempPath + "\\" + transferIndex.ToString() + ".lbx";
+                    if (!bPAC.SaveAs(tempPath + "\\" + transferIndex.ToString() + ".lbx", false))
                     {
                         throw new Exception("Save as to LBX for transfer failed!");
                     }
@@ -2032,25 +2032,25 @@ namespace JalneLor
                     csvFileName = tempPath + "\\" + csvFileName;
                 }
 
-                bool isV3 = false;
+                bool isNetworkPrinter = false;
 
                 // TransferStart and TransferEnd bracket the session, and End runs only when Start
                 // succeeded. The CSV goes first, and a failed CSV transfer skips the LBX transfer.
-                if (TransferCnv.TransferClass.TransferStart(printerName, portName, ref isV3, ConfigInfoMgr.ConfigInfo.Language))
+                if (TransferCnv.TransferClass.TransferStart(printerName, portName, ref isNetworkPrinter, ConfigInfoMgr.ConfigInfo.Language))
                 {
                     bRetVal = true;
                     if (isCSV)
                     {
-                        bRetVal = TransferCnv.TransferClass.TransferCsv(printertype, csvFileName, tempPath, strGUID, printerName, portName, printerId, isV3);
+                        bRetVal = TransferCnv.TransferClass.TransferCsv(transferIndex, csvFileName, tempPath, strGUID, printerName, portName, printerId, isNetworkPrinter);
                     }
 
                     if (bRetVal)
                     {
-                        bRetVal = TransferCnv.TransferClass.Transfer(printertype, lbxFileName, tempPath, strGUID, printerName, portName, printerId,
-                            isCSV ? csvFileName : null, isCSV ? Static.DatabaseWnd.ObjectBindInfo : null, isV3);
+                        bRetVal = TransferCnv.TransferClass.Transfer(transferIndex, lbxFileName, tempPath, strGUID, printerName, portName, printerId,
+                            isCSV ? csvFileName : null, isCSV ? Static.DatabaseWnd.ObjectBindInfo : null, isNetworkPrinter);
                     }
 
-                    TransferCnv.TransferClass.TransferEnd(isV3);
+                    TransferCnv.TransferClass.TransferEnd(isNetworkPrinter);
                 }
             }
             catch (Exception)

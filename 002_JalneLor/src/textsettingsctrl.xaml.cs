@@ -374,13 +374,13 @@ namespace JalneLor
             }
 
             // Result is clamped to 10..9999, that is 1 to 999.9 points.
-            if (iFontSize < 10)
+            if (iFontSize < bPACEx4DORRAVEL.Constant.MIN_FONT_SIZE)
             {
-                iFontSize = 10;
+                iFontSize = bPACEx4DORRAVEL.Constant.MIN_FONT_SIZE;
             }
-            else if (iFontSize > 9999)
+            else if (iFontSize > bPACEx4DORRAVEL.Constant.MAX_FONT_SIZE)
             {
-                iFontSize = 9999;
+                iFontSize = bPACEx4DORRAVEL.Constant.MAX_FONT_SIZE;
             }
 
             SetFontSize(iFontSize);
@@ -579,14 +579,14 @@ namespace JalneLor
                 double iFontSize = Convert.ToDouble(i_cbFontSize.Text) * 10;
                 int cbFontSizeIndex = -1;
                 // Out-of-range input is clamped to 10..9999 and the list selection is cleared.
-                if (iFontSize < 10)
+                if (iFontSize < bPACEx4DORRAVEL.Constant.MIN_FONT_SIZE)
                 {
-                    iFontSize = 10;
+                    iFontSize = bPACEx4DORRAVEL.Constant.MIN_FONT_SIZE;
                     i_cbFontSize.SelectedIndex = cbFontSizeIndex;
                 }
-                else if (iFontSize > 9999)
+                else if (iFontSize > bPACEx4DORRAVEL.Constant.MAX_FONT_SIZE)
                 {
-                    iFontSize = 9999;
+                    iFontSize = bPACEx4DORRAVEL.Constant.MAX_FONT_SIZE;
                     i_cbFontSize.SelectedIndex = cbFontSizeIndex;
                 }
                 else if (Static.bPAC.GetFontSize() != iFontSize)
