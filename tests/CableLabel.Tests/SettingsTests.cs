@@ -10,7 +10,7 @@ namespace CableLabel.Tests
 {
     public class SettingsTests
     {
-        private static readonly string Program = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "002_JalneLor");
+        private static readonly string Program = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "JalneLor");
 
         private static void AllTextsPresent(object entry)
         {
