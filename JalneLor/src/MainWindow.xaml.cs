@@ -3207,8 +3207,8 @@ namespace JalneLor
             }
             catch (DriverDamagedException)
             {
-                string format7 = string.Format(ConfigInfoMgr.ErrorMsg.Print_DriverDamaged);
-                Message.ErrMsg(format7);
+                string format = string.Format(ConfigInfoMgr.ErrorMsg.Print_DriverDamaged);
+                Message.ErrMsg(format);
             }
             catch (Exception)
             {
@@ -3395,16 +3395,16 @@ namespace JalneLor
             {
                 return null;
             }
-            string bashName = null;
+            string fileName = null;
             try
             {
                 object[] datas = CSVDataGetter();
                 // The getter returns [0] a base name without extension and [1] a MemoryStream
                 // holding the CSV bytes. The using block disposes that stream.
-                bashName = (string)datas[0] + ".csv";
+                fileName = (string)datas[0] + ".csv";
                 using (MemoryStream mStream = (MemoryStream)datas[1])
                 {
-                    using (FileStream fs = new FileStream(saveDirectory + "\\" + bashName, FileMode.Create))
+                    using (FileStream fs = new FileStream(saveDirectory + "\\" + fileName, FileMode.Create))
                     {
                         // GetBuffer can return more bytes than were written, so only Length bytes
                         // are copied.
@@ -3414,10 +3414,10 @@ namespace JalneLor
             }
             catch (Exception)
             {
-                bashName = null;
+                fileName = null;
             }
 
-            return bashName;
+            return fileName;
         }
 
         private void UpdateAppTitle()

@@ -196,21 +196,21 @@ namespace JalneLor
             if (SerialNumberData.Count > 0 && next < 0)
             {
                 TextRange TR;
-                TextRange TR_Time;
+                TextRange TR_Last;
                 TR = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextEnd, tpDocumentEnd);
                 if (("\r\n") == TR.Text)
                 {
-                    TR_Time = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextStart, SerialNumberData[SerialNumberData.Count - 1].TextEnd);
-                    if ((TR_Time.Text == Document.Substring(Document.Length - TR_Time.Text.Length, TR_Time.Text.Length)) &&
-                       TR_Time.Text.StartsWith(SerialNumberData[SerialNumberData.Count - 1].Text, StringComparison.Ordinal))
+                    TR_Last = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextStart, SerialNumberData[SerialNumberData.Count - 1].TextEnd);
+                    if ((TR_Last.Text == Document.Substring(Document.Length - TR_Last.Text.Length, TR_Last.Text.Length)) &&
+                       TR_Last.Text.StartsWith(SerialNumberData[SerialNumberData.Count - 1].Text, StringComparison.Ordinal))
                     {
-                        while (TR_Time.Text != SerialNumberData[SerialNumberData.Count - 1].Text)
+                        while (TR_Last.Text != SerialNumberData[SerialNumberData.Count - 1].Text)
                         {
                             SerialNumberData[SerialNumberData.Count - 1].TextEnd = SerialNumberData[SerialNumberData.Count - 1].TextEnd.GetNextInsertionPosition(LogicalDirection.Backward);
-                            TR_Time = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextStart, SerialNumberData[SerialNumberData.Count - 1].TextEnd);
+                            TR_Last = new TextRange(SerialNumberData[SerialNumberData.Count - 1].TextStart, SerialNumberData[SerialNumberData.Count - 1].TextEnd);
                         }
 
-                        TR_Time = null;
+                        TR_Last = null;
                     }
                 }
             }
