@@ -132,7 +132,7 @@ namespace JalneLor
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             Title = Caption;
-            textblock1.Text = Msg;
+            messageText.Text = Msg;
 
             BtnYes.Content = ConfigInfoMgr.UIString.Yes;
             BtnNO.Content = ConfigInfoMgr.UIString.NO;
