@@ -138,7 +138,7 @@ namespace JalneLor
                     i_cbWrapAWG.Visibility = Visibility.Visible;
                     // Assigning this index can raise the gauge handler, which does not check the
                     // lock and writes the gauge to the engine.
-                    i_cbWrapAWG.SelectedIndex = (int)Static.bPAC.GetWrapAWG();
+                    i_cbWrapAWG.SelectedIndex = Static.bPAC.GetWrapAWG();
                     break;
 
                 default:

@@ -169,8 +169,8 @@ namespace JalneLor
             try {
                 bPAC.Open(AppStartupPath + @"\" + ConfigInfoMgr.ConfigInfo.TemplateFile, true);
 
-                // -1 from GetCableType means the template gave no usable cable type.
-                if (-1 == (int)bPAC.GetCableType()) {
+                // InvalidCableType from GetCableType means the template gave no usable cable type.
+                if (CableTypeEx.InvalidCableType == bPAC.GetCableType()) {
                     throw new Exception("Invalid CableType!");
                 }
 
@@ -1575,7 +1575,7 @@ namespace JalneLor
             bool bIsPass;
             bool? bSelectResult = fileDialog.ShowDialog();
             // ShowDialog returns true only when a file was chosen.
-            bIsPass = ((bool)bSelectResult && (bool)bSelectResult) ? true : false;
+            bIsPass = (bool)bSelectResult;
             if (bIsPass)
             {
                 strFilePath = fileDialog.FileName;
@@ -2674,7 +2674,7 @@ namespace JalneLor
         private void i_gPreview_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             CableTypeEx objType = bPAC.GetCableType();
-            if (null == m_dataLBX || 0 == m_dataLBX.Count || -1 == (int)objType)
+            if (null == m_dataLBX || 0 == m_dataLBX.Count || CableTypeEx.InvalidCableType == objType)
                 return;
 
             for (int i = 0; i < m_dataLBX.Count; i++)
