@@ -156,9 +156,9 @@ namespace DataBaseInterface
         public List<string> ColumnList = null;
 
         /// <summary>
-        /// 현재 선택된 UI 컬럼 [Currently selected UI column]
+        /// 현재 선택된 UI 행 [Currently selected UI row]
         /// </summary>
-        public int CurColumn = -1;
+        public int CurRow = -1;
 
         private bool Hdr;
         #endregion

@@ -430,8 +430,8 @@ namespace JalneLor
         // DataTableの行が目的のもの、かつ、readonlyではなくなった時に対象行が選ばれるように。
         void DataGrid_IsEnableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // CurColumn holds the row index that UpdateDataFromDBToPreview stored.
-            dataArea.SelectedIndex = Sourcedata.CurColumn;
+            // CurRow holds the row index that UpdateDataFromDBToPreview stored.
+            dataArea.SelectedIndex = Sourcedata.CurRow;
             dataArea.ScrollIntoView(dataArea.SelectedItem);
         }
 
@@ -451,7 +451,7 @@ namespace JalneLor
         public void UpdateDataFromDBToPreview()
         {
             int rowIndex = GetCurRecord();
-            Sourcedata.CurColumn = rowIndex;
+            Sourcedata.CurRow = rowIndex;
             // A row past the end leaves the preview as it is. Row -1 sends empty text to every
             // bound object.
             if (rowIndex >= GetAllRowsCount())

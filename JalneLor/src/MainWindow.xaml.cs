@@ -2719,7 +2719,7 @@ namespace JalneLor
         {
             for (int i = 0; i < bPAC.GetTextObjectCount(); i++)
             {
-                // Only objects bound to a column get the record's value, but CurColumn is set to
+                // Only objects bound to a column get the record's value, but CurRow is set to
                 // the record either way.
                 string colName = Static.DatabaseBind.GetBindingColumnName(i);
                 if (!string.IsNullOrWhiteSpace(colName))
@@ -2727,7 +2727,7 @@ namespace JalneLor
                     string strdataItem = Static.DatabaseBind.GetDataBaseData(idxRecord, colName);
                     bPAC.SetTextObjectContentByIndex(i, strdataItem);
                 }
-                Static.DatabaseWnd.Sourcedata.CurColumn = idxRecord;
+                Static.DatabaseWnd.Sourcedata.CurRow = idxRecord;
             }
         }
 
@@ -3143,7 +3143,7 @@ namespace JalneLor
                 if (null != Static.DatabaseBind && Static.DatabaseBind.IsHasBinding())
                 {//ChangeDatabaseSelectionForNext
                     // The database grid moves to the record where the print job stopped.
-                    Static.DatabaseBind.dataArea.SelectedIndex = Static.DatabaseBind.Sourcedata.CurColumn;
+                    Static.DatabaseBind.dataArea.SelectedIndex = Static.DatabaseBind.Sourcedata.CurRow;
                     Static.DatabaseBind.dataArea.ScrollIntoView(Static.DatabaseBind.dataArea.SelectedItem);
                     Static.DatabaseBind.UpdateDataFromDBToPreview();
                 }

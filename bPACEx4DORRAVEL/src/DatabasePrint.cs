@@ -84,7 +84,7 @@ namespace bPACEx4DORRAVEL
       {
         lengthMode = 10;
       }
-      int current = sourceData.CurColumn;
+      int current = sourceData.CurRow;
       int startIndex = -1;
       var printPlan = new Dictionary<int, int>();
 
@@ -123,7 +123,7 @@ namespace bPACEx4DORRAVEL
           }
           break;
         case PrintWhatData.Current:
-          int currentRow = sourceData.CurColumn;
+          int currentRow = sourceData.CurRow;
           startIndex = currentRow;
           int thatCopy = ThisRowCopy(currentRow);
           if (thatCopy > 0)

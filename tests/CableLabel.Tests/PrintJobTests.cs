@@ -76,7 +76,7 @@ namespace CableLabel.Tests
             File.WriteAllLines(csv, new[] { "Name,Port" }.Concat(Enumerable.Range(1, 8).Select(i => "n" + i + ",p" + i)));
             var source = new SourceData(csv, true);
             source.Datatable = source.OpenDataBase(true);
-            source.CurColumn = 0;
+            source.CurRow = 0;
             return source;
         }
 
@@ -87,7 +87,7 @@ namespace CableLabel.Tests
             {
                 label.Bpac.SetTextObjectContentByIndex(0, source.Datatable.Rows[row]["F1"].ToString());
                 label.Bpac.SetTextObjectContentByIndex(1, source.Datatable.Rows[row]["F2"].ToString());
-                source.CurColumn = row;
+                source.CurRow = row;
             }, 1, isMain).Print(999);
             return label.Printed();
         }
@@ -112,7 +112,7 @@ namespace CableLabel.Tests
             using (var label = new Label(2))
             {
                 var source = Records(label);
-                source.CurColumn = 3;
+                source.CurRow = 3;
                 label.Bpac.SetTextObjectContentByIndex(0, "n4");
                 var setting = new PrintUserSetting { Printwhatdata = PrintWhatData.All };
                 Assert.Equal(new[] { "n4" }, PrintRecords(label, source, setting, true).Select(p => p[1]));
